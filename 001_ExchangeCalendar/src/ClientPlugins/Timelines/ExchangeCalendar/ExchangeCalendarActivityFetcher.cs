@@ -1,0 +1,71 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Finkit.ManicTime.Client.Plugins;
+using Finkit.ManicTime.Common;
+using Finkit.ManicTime.Common.Servers.Repositories;
+using Finkit.ManicTime.Common.Threading;
+using Finkit.ManicTime.Plugins;
+using Finkit.ManicTime.Plugins.Activities;
+using Finkit.ManicTime.Plugins.Commands;
+using Finkit.ManicTime.Plugins.Exceptions;
+using Finkit.ManicTime.Plugins.Groups;
+using Finkit.ManicTime.Plugins.Shared;
+using Finkit.ManicTime.Plugins.Timelines;
+using Finkit.ManicTime.Shared.AppEvents;
+using Finkit.ManicTime.Shared.AppSettings;
+using Microsoft.Identity.Client;
+using Newtonsoft.Json;
+
+namespace ClientPlugins.Timelines.ExchangeCalendar
+{
+	/// <summary>
+	/// Lists the timeline's calendar events as activities, ordered by start time.
+	/// </summary>
+	public class ExchangeCalendarActivityFetcher : IActivityFetcher
+    {
+        private readonly ITimelineEntityFactory timelineEntityFactory;
+        private readonly Office365Credentials credentials;
+        private readonly Office365CalendarService office365CalenderService;
+        private readonly IPE ipe;
+        private readonly GlobalAppSettings globalAppSettings;
+
+        public ExchangeCalendarActivityFetcher(
+            ITimelineEntityFactory timelineEntityFactory,
+            Office365Credentials credentials,
+            Office365CalendarService office365CalenderService,
+            IPE iIpe,
+            GlobalAppSettings globalAppSettings)
+        {
+            this.timelineEntityFactory = timelineEntityFactory;
+            this.ipe = iIpe;
+            this.globalAppSettings = globalAppSettings;
+            this.credentials = credentials;
+            this.office365CalenderService = office365CalenderService;
+        }
+
+        public IEnumerable<Activity> Enumerate(
+            Timeline timeline,
+            int startDate,
+            int endDate,
+            string query,
+            bool matchAdditionalData)
+        {
+            // Null-conditionals cover a missing service or a null event list; either way the
+            // result is an empty sequence, never null. Every event gets its own group and activity
+            // from the factory. Nothing is filtered by startDate, endDate or query, so all events
+            // are listed.
+            var activities = office365CalenderService?.GetEvents()?
+                .Select(o => new ExchangeCalendarActivity(
+                    timelineEntityFactory.Create<Group>(timeline),
+                    timelineEntityFactory.Create<Activity>(timeline),
+                    o))
+                .OrderBy(a => a.StartTime);
+            
+            // OrderBy is deferred, so the events are fetched only when the caller enumerates the
+            // result.
+            return activities ?? Enumerable.Empty<Activity>();
+        }
+    }
+}
