@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Runtime.InteropServices;
 using Finkit.ManicTime.Common.Win32.COM;
+using Finkit.ManicTime.Shared;
 
 namespace Plugins.AutoDeskInventor
 {
@@ -22,14 +23,14 @@ namespace Plugins.AutoDeskInventor
             return application.ExeNameLower.Equals("AcInventorSplash.exe", StringComparison.InvariantCultureIgnoreCase);
         }
 
-        private DocumentInfo GetDocumentInfo() {
+        protected override DocumentInfo GetDocumentInfo() {
             dynamic inventorApp = null;
 
             try
             {
                 // This throws if no Inventor instance is registered as running. The exception
                 // propagates, and the finally block then sees a null inventorApp.
-                inventorApp = Marshal.GetActiveObject("Inventor.Application");
+                inventorApp = Tools.GetActiveObject("Inventor.Application");
 
                 dynamic activeDocument = ReflectionDynamicWrapperExtension.ReflectionDynamicWrapper(inventorApp).ActiveDocument;
                 dynamic fullFileName = ReflectionDynamicWrapperExtension.ReflectionDynamicWrapper(activeDocument).FullFileName;
@@ -41,10 +42,9 @@ namespace Plugins.AutoDeskInventor
                 }
 
                 DocumentInfo documentInfo = new DocumentInfo();
-                // For example, C:\Parts\bracket.ipt gives the Id bracket.ipt, while the Title
-                // keeps the full path.
-                documentInfo.Id = (string)Path.GetFileName(fullFileName);
-                documentInfo.Title = (string)fullFileName;
+                // For example, C:\Parts\bracket.ipt is the path, and bracket.ipt the name.
+                documentInfo.DocumentPath = (string)fullFileName;
+                documentInfo.DocumentName = (string)Path.GetFileName(fullFileName);
                 return documentInfo;
             }
             finally
@@ -53,7 +53,7 @@ namespace Plugins.AutoDeskInventor
                 {
                     // Drops every runtime reference to the application object, on both return
                     // paths and on exceptions.
-                    Marshal.FinalReleaseComObject(inventorApp);
+                    Tools.FinalReleaseComObject(inventorApp);
                 }
             }
         }

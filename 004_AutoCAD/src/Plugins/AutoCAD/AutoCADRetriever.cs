@@ -1,8 +1,11 @@
 using CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking;
 using CyveTor.Client.Tracker.Win;
 using CyveTor.Client.Tracker.Win.EventTracking.Publishers.ApplicationTracking.Handlers.DocumentTracking;
+using Finkit.ManicTime.Common.Win32.COM;
+using Finkit.ManicTime.Shared;
 using System;
 using System.Collections.Generic;
+using System.IO;
 
 namespace Plugins.AutoCAD;
 
@@ -21,7 +24,38 @@ public class AutoCADRetriever : DocumentRetreiverBase
 
     protected override bool CheckForProcess(ApplicationInfo application)
     {
-        return application.ProcessFileName.EndsWith("acad.exe", StringComparison.OrdinalIgnoreCase);
+        return application.ExecutablePath.EndsWith("acad.exe", StringComparison.OrdinalIgnoreCase);
+    }
+
+    protected override DocumentInfo GetDocumentInfo()
+    {
+        dynamic acadApp = null;
+
+        try
+        {
+            acadApp = Tools.GetActiveObject("AutoCAD.Application");
+
+            dynamic activeDocument = ReflectionDynamicWrapperExtension.ReflectionDynamicWrapper(acadApp).ActiveDocument;
+            dynamic fullName = ReflectionDynamicWrapperExtension.ReflectionDynamicWrapper(activeDocument).FullName;
+
+            // A drawing that was never saved has no path, so no document is reported.
+            if (string.IsNullOrEmpty(fullName))
+            {
+                return null;
+            }
+
+            DocumentInfo documentInfo = new DocumentInfo();
+            documentInfo.DocumentPath = (string)fullName;
+            documentInfo.DocumentName = (string)Path.GetFileName(fullName);
+            return documentInfo;
+        }
+        finally
+        {
+            if (acadApp != null)
+            {
+                Tools.FinalReleaseComObject(acadApp);
+            }
+        }
     }
 
     #endregion

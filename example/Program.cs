@@ -1,0 +1,135 @@
+// Does the host application's part: loads the parts, builds their plug-in classes and asks what they registered.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Applications;
+using CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking;
+using CyveTor.Client.Tracker.Win;
+using Finkit.ManicTime.Shared.ObjectBuilding;
+using Finkit.ManicTime.Shared.Plugins;
+
+public static class ExampleHost
+{
+    private const string HostAssembly = "Finkit.ManicTime.Client";
+
+    public static int Main(string[] args)
+    {
+        if (args.Length == 0)
+            return Usage();
+        Dictionary<string, string> options = ReadOptions(args);
+        switch (args[0])
+        {
+            case "plugins":
+                StartPlugins(new ServiceContainer(), Console.Out);
+                return 0;
+            case "document" when args.Length >= 3:
+                RegisterApplications(options);
+                ServiceContainer host = new ServiceContainer();
+                StartPlugins(host, TextWriter.Null);
+                AskDocument(host, args[1], args[2], Console.Out);
+                return 0;
+            default:
+                return Usage();
+        }
+    }
+
+    private static int Usage()
+    {
+        Console.Error.WriteLine("usage: plugins | document EXE-PATH TITLE [--autocad DRAWING] [--inventor DOCUMENT]");
+        return 2;
+    }
+
+    private static Dictionary<string, string> ReadOptions(string[] args)
+    {
+        Dictionary<string, string> options = new Dictionary<string, string>();
+        for (int i = 0; i < args.Length - 1; i++)
+            if (args[i].StartsWith("--"))
+                options[args[i].Substring(2)] = args[++i];
+        return options;
+    }
+
+    private static void RegisterApplications(Dictionary<string, string> options)
+    {
+        if (options.TryGetValue("autocad", out string drawing))
+            RunningObjectTable.Register("AutoCAD.Application", new AutoCadApplication(drawing));
+        if (options.TryGetValue("inventor", out string document))
+            RunningObjectTable.Register("Inventor.Application", new InventorApplication(document));
+    }
+
+    /// <summary>Loads every part beside this program and builds each of its [Plugin] classes through the host.</summary>
+    public static void StartPlugins(ServiceContainer host, TextWriter output)
+    {
+        foreach (string file in Directory.GetFiles(AppContext.BaseDirectory, "*.dll").OrderBy(f => f))
+        {
+            Assembly part = Assembly.LoadFrom(file);
+            if (!part.GetReferencedAssemblies().Any(a => a.Name == HostAssembly))
+                continue;
+            foreach (Type plugin in LoadableTypes(part).Where(t => t.IsDefined(typeof(PluginAttribute))))
+            {
+                output.WriteLine($"{plugin.FullName}:");
+                int before = host.GetAllInstances<IDocumentRetreiver>().Count() + host.GetAllInstances<IApplicationStatusProvider>().Count();
+                try
+                {
+                    typeof(IObjectBuilder).GetMethod(nameof(IObjectBuilder.Build)).MakeGenericMethod(plugin).Invoke(host, null);
+                }
+                catch (TargetInvocationException e)
+                {
+                    output.WriteLine($"  stopped: {Innermost(e)}");
+                }
+                PrintRegistered(host, output, before);
+            }
+        }
+    }
+
+    private static IEnumerable<Type> LoadableTypes(Assembly part)
+    {
+        try
+        {
+            return part.GetTypes();
+        }
+        catch (ReflectionTypeLoadException e)
+        {
+            return e.Types.Where(t => t != null);
+        }
+    }
+
+    private static Exception Innermost(Exception e)
+    {
+        while (e.InnerException != null)
+            e = e.InnerException;
+        return e;
+    }
+
+    private static void PrintRegistered(ServiceContainer host, TextWriter output, int before)
+    {
+        IEnumerable<object> registered = host.GetAllInstances<IDocumentRetreiver>().Cast<object>()
+            .Concat(host.GetAllInstances<IApplicationStatusProvider>());
+        foreach (object service in registered.Skip(before))
+            output.WriteLine($"  {(service is IDocumentRetreiver ? "document retriever" : "status provider")}: {service.GetType().FullName}");
+    }
+
+    /// <summary>Asks every registered retriever and status provider about one window.</summary>
+    public static void AskDocument(ServiceContainer host, string executablePath, string title, TextWriter output)
+    {
+        ApplicationInfo application = new ApplicationInfo { ExecutablePath = executablePath, Title = title, WindowHandle = 1 };
+        foreach (IDocumentRetreiver retriever in host.GetAllInstances<IDocumentRetreiver>())
+        {
+            string answer;
+            try
+            {
+                DocumentInfo document = retriever.GetDocument(application);
+                answer = document == null ? "none" : $"name={document.DocumentName} path={document.DocumentPath} type={document.DocumentType} group={document.DocumentGroupName}";
+            }
+            catch (Exception e)
+            {
+                answer = $"error: {e.GetType().Name}: {e.Message}";
+            }
+            output.WriteLine($"{retriever.GetType().FullName}: {answer}");
+        }
+        ActiveProcess process = new ActiveProcess { ProcessName = Path.GetFileNameWithoutExtension(executablePath) };
+        foreach (IApplicationStatusProvider provider in host.GetAllInstances<IApplicationStatusProvider>())
+            output.WriteLine($"{provider.GetType().FullName}: status {provider.GetApplicationStatus(process, application.WindowHandle)?.ToString() ?? "none"}");
+    }
+}

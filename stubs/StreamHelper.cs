@@ -1,0 +1,8 @@
+// Stands in for the stream step that the parts' hidden tables read their embedded resource through.
+// It returns the stream it is given: nothing is decoded here.
+using System.IO;
+
+internal static class StreamHelper
+{
+    public static Stream ep(Stream stream) => stream;
+}
