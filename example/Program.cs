@@ -5,10 +5,14 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Applications;
+using CyveTor.Client.Shared.Windows.Win32;
 using CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking;
 using CyveTor.Client.Tracker.Win;
 using Finkit.ManicTime.Shared.ObjectBuilding;
 using Finkit.ManicTime.Shared.Plugins;
+using Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Logging.Abstractions;
+using UIAComWrapper;
 
 public static class ExampleHost
 {
@@ -26,6 +30,7 @@ public static class ExampleHost
                 return 0;
             case "document" when args.Length >= 3:
                 RegisterApplications(options);
+                RegisterWindow(args[2], options);
                 ServiceContainer host = new ServiceContainer();
                 StartPlugins(host, TextWriter.Null);
                 AskDocument(host, args[1], args[2], Console.Out);
@@ -37,7 +42,7 @@ public static class ExampleHost
 
     private static int Usage()
     {
-        Console.Error.WriteLine("usage: plugins | document EXE-PATH TITLE [--autocad DRAWING] [--inventor DOCUMENT]");
+        Console.Error.WriteLine("usage: plugins | document EXE-PATH TITLE [--autocad DRAWING] [--inventor DOCUMENT] [--automation TREE]");
         return 2;
     }
 
@@ -58,9 +63,18 @@ public static class ExampleHost
             RunningObjectTable.Register("Inventor.Application", new InventorApplication(document));
     }
 
+    /// <summary>Opens the window that the document command asks about: its caption, and its automation tree when given.</summary>
+    private static void RegisterWindow(string title, Dictionary<string, string> options)
+    {
+        User32.SetWindowText(1, title);
+        if (options.TryGetValue("automation", out string tree))
+            AutomationTree.Load(1, tree);
+    }
+
     /// <summary>Loads every part beside this program and builds each of its [Plugin] classes through the host.</summary>
     public static void StartPlugins(ServiceContainer host, TextWriter output)
     {
+        host.RegisterInstance<ILoggerFactory>(NullLoggerFactory.Instance);
         foreach (string file in Directory.GetFiles(AppContext.BaseDirectory, "*.dll").OrderBy(f => f))
         {
             Assembly part = Assembly.LoadFrom(file);
@@ -69,7 +83,7 @@ public static class ExampleHost
             foreach (Type plugin in LoadableTypes(part).Where(t => t.IsDefined(typeof(PluginAttribute))))
             {
                 output.WriteLine($"{plugin.FullName}:");
-                int before = host.GetAllInstances<IDocumentRetreiver>().Count() + host.GetAllInstances<IApplicationStatusProvider>().Count();
+                List<object> before = Registered(host).ToList();
                 try
                 {
                     typeof(IObjectBuilder).GetMethod(nameof(IObjectBuilder.Build)).MakeGenericMethod(plugin).Invoke(host, null);
@@ -102,11 +116,12 @@ public static class ExampleHost
         return e;
     }
 
-    private static void PrintRegistered(ServiceContainer host, TextWriter output, int before)
+    private static IEnumerable<object> Registered(ServiceContainer host) =>
+        host.GetAllInstances<IDocumentRetreiver>().Cast<object>().Concat(host.GetAllInstances<IApplicationStatusProvider>());
+
+    private static void PrintRegistered(ServiceContainer host, TextWriter output, List<object> before)
     {
-        IEnumerable<object> registered = host.GetAllInstances<IDocumentRetreiver>().Cast<object>()
-            .Concat(host.GetAllInstances<IApplicationStatusProvider>());
-        foreach (object service in registered.Skip(before))
+        foreach (object service in Registered(host).Except(before))
             output.WriteLine($"  {(service is IDocumentRetreiver ? "document retriever" : "status provider")}: {service.GetType().FullName}");
     }
 

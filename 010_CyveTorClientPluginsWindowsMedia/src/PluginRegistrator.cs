@@ -1,4 +1,4 @@
-using Oblatix.CyveTor.Shared.Plugins;
+using Finkit.ManicTime.Shared.Plugins;
 using CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking;
 using Microsoft.Extensions.Logging;
 

@@ -77,9 +77,9 @@ namespace CyveTor.Client.Plugins.WindowsMediaPlayer
                 return null;
 
             var documentInfo = new DocumentInfo();
-            documentInfo.SetDocumentIcon(documentName);
-            documentInfo.SetDocumentDescription(documentName);
-            documentInfo.Set(Resources.ApplicationNameWindowsMediaPlayer);
+            documentInfo.DocumentName = documentName;
+            documentInfo.DocumentPath = documentName;
+            documentInfo.DocumentGroupName = Resources.ApplicationNameWindowsMediaPlayer;
             return documentInfo;
         }
     }
@@ -144,9 +144,9 @@ namespace CyveTor.Client.Plugins.WindowsMediaPlayer
                 return null;
 
             var documentInfo = new DocumentInfo();
-            documentInfo.SetDocumentIcon(documentName);
-            documentInfo.SetDocumentDescription(documentName);
-            documentInfo.Set(Resources.ApplicationNameWindowsMediaPlayer);
+            documentInfo.DocumentName = documentName;
+            documentInfo.DocumentPath = documentName;
+            documentInfo.DocumentGroupName = Resources.ApplicationNameWindowsMediaPlayer;
             return documentInfo;
         }
     }

@@ -10,7 +10,7 @@ namespace CyveTor.Client.Plugins.Edge
         /// </summary>
         public ApplicationStatus? GetApplicationStatus(ActiveProcess process, nint windowHandle)
         {
-            if (!ProcessStatusChecker.Check(ProcessNameReader.Read(process)))
+            if (!StringMatch.Matches(ProcessNameReader.Read(process)))
             {
                 return null;
             }
