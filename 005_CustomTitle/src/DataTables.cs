@@ -32,7 +32,7 @@ internal class DataTables
 
 		private TableStore()
 		{
-			Stream stream = ResourceStreamWrapper.pl(Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceNameGetter()));
+			Stream stream = StreamHelper.ep(Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceNameGetter()));
 			ReadTables(stream);
 		}
 
@@ -185,7 +185,7 @@ internal class DataTables
 
 	public static Array DeserializeArray(byte[] data)
 	{
-		Stream stream = ResourceStreamWrapper.pl(new MemoryStream(data));
+		Stream stream = StreamHelper.ep(new MemoryStream(data));
 		try
 		{
 			return TableStore.ReadArray(stream);

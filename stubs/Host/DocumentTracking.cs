@@ -14,6 +14,10 @@ namespace CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking
         public string Title { get; set; }
 
         public IntPtr WindowHandle { get; set; }
+
+        public string Name { get; set; }
+
+        public int? ProcessId { get; set; }
     }
 
     /// <summary>The process of the foreground window, as the status providers see it.</summary>
@@ -50,7 +54,27 @@ namespace CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking
     [AttributeUsage(AttributeTargets.Class)]
     public class DocumentRetreiverAttribute : Attribute
     {
+        public int CallOrder { get; set; }
+
         public DocumentCacheOption DocumentCacheOption { get; set; }
+    }
+
+    /// <summary>A document that the tracker keeps for a window; a new one is not being inserted into the timeline.</summary>
+    public class DocumentCache
+    {
+        public DocumentCache(ApplicationInfo applicationInfo, DocumentInfo documentInfo, DocumentCacheOption cacheOption)
+        {
+            ApplicationInfo = applicationInfo;
+            DocumentInfo = documentInfo;
+        }
+
+        public ApplicationInfo ApplicationInfo { get; }
+
+        public DocumentInfo DocumentInfo { get; }
+
+        public bool Busy { get; set; }
+
+        public bool NotInserting { get; set; } = true;
     }
 
     public enum ApplicationStatus

@@ -82,7 +82,7 @@ namespace Plugins.CustomTitle
                     directoryWatcher.Renamed += OnRenamed;
                     directoryWatcher.EnableRaisingEvents = true;
                 } catch (System.Exception ex) {
-                    ErrorLogger.Log(ex);
+                    Finkit.ManicTime.Shared.Logging.Log.Exception(ex);
                 }
             }
         }

@@ -1,6 +1,6 @@
 using JumpList;
 using CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking;
-using ManicTime.Shared.Logging;
+using Finkit.ManicTime.Shared.Logging;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -89,7 +89,7 @@ namespace Plugins.CustomTitle
 						return null;
 
 					// Check cache
-					DocumentInfo cachedDocument = this.recentFileCache.GetRecentFile(application);
+					DocumentInfo cachedDocument = this.recentFileCache.GetOrClearFromCache(application);
 					if (cachedDocument is not null)
 						return cachedDocument;
 
@@ -166,21 +166,21 @@ namespace Plugins.CustomTitle
 							{
 								(string fromJumpList, bool found) = this.recentFileRetriever.Retrieve(fileName, application.ProcessId.GetValueOrDefault());
 								DocumentInfo documentInfo = new DocumentInfo();
-								documentInfo.Path = fileName;
-								documentInfo.Name = fromJumpList ?? documentName;
-								documentInfo.Option = "CustomTitle";
+								documentInfo.DocumentPath = fileName;
+								documentInfo.DocumentName = fromJumpList ?? documentName;
+								documentInfo.DocumentType = "CustomTitle";
 								// Only results the retriever reports as found are cached.
-								if (found && (fromJumpList is not null || this.recentFileCache.Get(true)))
-									this.recentFileCache.Add(application, documentInfo);
+								if (found && (fromJumpList is not null || this.recentFileCache.CheckJumpListFileRetryExceeded(true)))
+									this.recentFileCache.Cache(application, documentInfo);
 								return documentInfo;
 							}
 							else
 							{
 								DocumentInfo documentInfo = new DocumentInfo();
-								documentInfo.Path = fileName;
-								documentInfo.Name = documentName;
-								documentInfo.Option = "CustomTitle";
-								this.recentFileCache.Add(application, documentInfo);
+								documentInfo.DocumentPath = fileName;
+								documentInfo.DocumentName = documentName;
+								documentInfo.DocumentType = "CustomTitle";
+								this.recentFileCache.Cache(application, documentInfo);
 								return documentInfo;
 							}
 						}
@@ -188,7 +188,7 @@ namespace Plugins.CustomTitle
 				}
 				catch (Exception ex)
 				{
-					GeneralLogger.Log(ex);
+					Log.Exception(ex);
 				}
 			}
 			return null;
@@ -235,7 +235,7 @@ namespace Plugins.CustomTitle
 			}
 			catch (System.Exception ex)
 			{
-				GeneralLogger.Log(ex);
+				Log.Exception(ex);
 			}
 		}
 
@@ -253,7 +253,7 @@ namespace Plugins.CustomTitle
 		{
 			if (this.ruleFilesWatcher is not null)
 			{
-				this.ruleFilesWatcher.Dispose();
+				this.ruleFilesWatcher.Stop();
 				this.ruleFilesWatcher.Changed -= this.FileChanged;
 				this.ruleFilesWatcher = null;
 			}
@@ -273,7 +273,7 @@ namespace Plugins.CustomTitle
 			}
 			catch (Exception ex)
 			{
-				GeneralLogger.Log(ex);
+				Log.Exception(ex);
 				return new TitleRule[0];
 			}
 		}

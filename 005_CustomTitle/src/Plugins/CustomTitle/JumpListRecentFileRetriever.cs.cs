@@ -56,6 +56,32 @@ namespace Plugins.CustomTitle
 		}
 
 		/// <summary>
+		/// Find the most recently used jump list entry for the wanted file, first in the jump list last found for the process
+		/// </summary>
+		/// <param name="fileName">The wanted file name</param>
+		/// <param name="processId">The process whose jump list is remembered</param>
+		/// <returns>The entry path, and whether an entry was found</returns>
+		public (string, bool) Retrieve(string fileName, int processId)
+		{
+			if (!IsEnabled)
+			{
+				return (null, false);
+			}
+
+			AutomaticDestinationWithTimestamp cachedAutomaticDestination = GetCachedAutomaticDestination(processId);
+			var (jumpListPath, entryPath, _) = cachedAutomaticDestination != null
+				? GetCurrentWindowTitleAndAppId(cachedAutomaticDestination, fileName)
+				: GetCurrentWindowTitleAndAppId(fileName);
+			if (jumpListPath == null)
+			{
+				return (null, false);
+			}
+
+			lastTitlesCache[processId] = jumpListPath;
+			return (entryPath, true);
+		}
+
+		/// <summary>
 		/// Find the most recently used jump list entry for the wanted application id in all known jump lists
 		/// </summary>
 		/// <param name="wantedAppId">The wanted application id</param>
@@ -94,7 +120,7 @@ namespace Plugins.CustomTitle
 		/// <returns>The automatic destination, or null when not known</returns>
 		private AutomaticDestinationWithTimestamp GetCachedAutomaticDestination(int key)
 		{
-			string filePath = lastTitlesCache.Get(key);
+			string filePath = lastTitlesCache.GetValueOrDefault(key);
 			if (filePath == null)
 			{
 				return null;
@@ -155,7 +181,7 @@ namespace Plugins.CustomTitle
 
 		private void TryRefresh(AutomaticDestinationWithTimestamp automaticDestinationWithTimestamp = null)
 		{
-			RecentFileEntry[] jumpListFiles = GetJumpListFiles(automaticDestinationWithTimestamp?.FilePath);
+			RecentFileEntry[] jumpListFiles = GetJumpListFiles(automaticDestinationWithTimestamp?.AutomaticDestination.SourceFile);
 			foreach (var jumpListFile in jumpListFiles)
 			{
 				var currentAutomaticDestination = automaticDestinations.GetValueOrDefault(jumpListFile.FilePath);

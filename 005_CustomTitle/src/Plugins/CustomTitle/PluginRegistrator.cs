@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking;
 using Finkit.ManicTime.Shared.AppSettings;
+using Finkit.ManicTime.Shared.Logging;
 using Finkit.ManicTime.Shared.Plugins;
 using Finkit.ManicTime.Shared.Plugins.ServiceProviders.Manager;
 using static Finkit.ManicTime.Shared.ObservableExtensions;
@@ -25,14 +26,14 @@ public class PluginRegistrator : IDisposable
 
         _jumpListRecentFileRetriever = new JumpListRecentFileRetriever();
 
-        // The retriever must exist before migration, since its RulesFile is the migration target
+        // The retriever must exist before migration, since its common rules file is the migration target
         // and the default-file path.
-        serviceRegistry.RegisterInstance((IDocumentRetreiver)(_customTitleRetreiver = new CustomTitleRetreiver(pluginContext, pluginContext, _jumpListRecentFileRetriever)));
+        serviceRegistry.RegisterInstance((IDocumentRetreiver)(_customTitleRetreiver = new CustomTitleRetreiver(pluginContext.CommonDataFolder, pluginContext.LocalDataFolder, _jumpListRecentFileRetriever)));
 
         // Migration runs before the default is written; reversed, a fresh default would always
         // block copying the old rules.
-        MigrateRulesFile(Path.Combine(settings.GetDataFolder(), StringResources.Lookup(18742)), _customTitleRetreiver.RulesFile);
-        CreateDefaultRulesFileIfMissing(_customTitleRetreiver.RulesFile);
+        MigrateRulesFile(Path.Combine(settings.GetDataFolder(), StringResources.Lookup(18742)), _customTitleRetreiver.GetCommonRulesFilePath());
+        CreateDefaultRulesFileIfMissing(_customTitleRetreiver.GetCommonRulesFilePath());
         ConfigureRecentFileCache(settings);
         // Each later settings change reapplies the switch; the subscription is released in
         // Dispose.
@@ -43,7 +44,7 @@ public class PluginRegistrator : IDisposable
     {
         var jumpListEnabled = settings.Get<bool?>(StringResources.Lookup(18718));
         // A missing setting turns lookup off.
-        _jumpListRecentFileRetriever.Enabled = jumpListEnabled ?? false;
+        _jumpListRecentFileRetriever.SetIsEnabled(jumpListEnabled ?? false);
     }
 
     private void MigrateRulesFile(string oldFile, string newFile)

@@ -76,7 +76,7 @@ public class RecentFileCache
                 var handle = appInfo.WindowHandle;
                 if (handle.Equals(WindowHandle))
                 {
-                    return ApplicationInfo.ProcessPath == appInfo.ProcessPath;
+                    return ApplicationInfo.ExecutablePath == appInfo.ExecutablePath;
                 }
             }
 

@@ -1,0 +1,66 @@
+// Stands in for the host application's settings and its subscription helper.
+using System;
+using Finkit.ManicTime.Shared.Logging;
+
+namespace Finkit.ManicTime.Shared.AppSettings
+{
+    public interface IGlobalAppSettingsSnapshot
+    {
+        string GetDataFolder();
+
+        T Get<T>(string key);
+    }
+
+    /// <summary>
+    /// The application's settings, observed for changes. Nothing edits them in the stand-in: every key reads as
+    /// unset, every snapshot is the current one, and no change is ever published.
+    /// </summary>
+    public class GlobalAppSettings : IObservable<IGlobalAppSettingsSnapshot>, IGlobalAppSettingsSnapshot
+    {
+        public IGlobalAppSettingsSnapshot GetPluginSettings(bool refresh) => this;
+
+        public string GetDataFolder() => Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+
+        public T Get<T>(string key) => default;
+
+        public IDisposable Subscribe(IObserver<IGlobalAppSettingsSnapshot> observer) => new NoChanges();
+
+        private sealed class NoChanges : IDisposable
+        {
+            public void Dispose()
+            {
+            }
+        }
+    }
+}
+
+namespace Finkit.ManicTime.Shared
+{
+    public static class ObservableExtensions
+    {
+        /// <summary>Subscribes a handler whose exceptions are logged rather than ending the subscription.</summary>
+        public static IDisposable SafeSubscribe<T>(this IObservable<T> source, Action<T> onNext) =>
+            source.Subscribe(new SafeObserver<T>(onNext));
+
+        private sealed class SafeObserver<T>(Action<T> onNext) : IObserver<T>
+        {
+            public void OnNext(T value)
+            {
+                try
+                {
+                    onNext(value);
+                }
+                catch (Exception e)
+                {
+                    Log.Exception(e);
+                }
+            }
+
+            public void OnError(Exception error) => Log.Exception(error);
+
+            public void OnCompleted()
+            {
+            }
+        }
+    }
+}
