@@ -9,6 +9,8 @@ using CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking;
 using CyveTor.Client.Tracker.Win;
 using Finkit.ManicTime.Shared.ObjectBuilding;
 using Finkit.ManicTime.Shared.Plugins;
+using Finkit.ManicTime.Shared.Plugins.ServiceProviders.Manager;
+using Plugins.CustomTitle;
 
 public static class ExampleHost
 {
@@ -27,7 +29,10 @@ public static class ExampleHost
             case "document" when args.Length >= 3:
                 RegisterApplications(options);
                 ServiceContainer host = new ServiceContainer();
+                if (options.TryGetValue("titles", out string rules))
+                    host.RegisterInstance(new PluginContext { CommonDataFolder = rules, LocalDataFolder = rules });
                 StartPlugins(host, TextWriter.Null);
+                RegisterTitleRetriever(host);
                 AskDocument(host, args[1], args[2], Console.Out);
                 return 0;
             default:
@@ -37,7 +42,7 @@ public static class ExampleHost
 
     private static int Usage()
     {
-        Console.Error.WriteLine("usage: plugins | document EXE-PATH TITLE [--autocad DRAWING] [--inventor DOCUMENT]");
+        Console.Error.WriteLine("usage: plugins | document EXE-PATH TITLE [--autocad DRAWING] [--inventor DOCUMENT] [--titles RULES-FOLDER]");
         return 2;
     }
 
@@ -56,6 +61,17 @@ public static class ExampleHost
             RunningObjectTable.Register("AutoCAD.Application", new AutoCadApplication(drawing));
         if (options.TryGetValue("inventor", out string document))
             RunningObjectTable.Register("Inventor.Application", new InventorApplication(document));
+    }
+
+    /// <summary>
+    /// The title-rules plug-in stops at hidden values before it registers its retriever: builds that retriever as
+    /// the plug-in does, with the folders of its context, without the jump-list retriever.
+    /// </summary>
+    private static void RegisterTitleRetriever(ServiceContainer host)
+    {
+        PluginContext context = host.GetInstance<PluginContext>();
+        if (context.CommonDataFolder != null)
+            host.RegisterInstance<IDocumentRetreiver>(new CustomTitleRetreiver(context.CommonDataFolder, context.LocalDataFolder, null));
     }
 
     /// <summary>Loads every part beside this program and builds each of its [Plugin] classes through the host.</summary>
@@ -113,7 +129,7 @@ public static class ExampleHost
     /// <summary>Asks every registered retriever and status provider about one window.</summary>
     public static void AskDocument(ServiceContainer host, string executablePath, string title, TextWriter output)
     {
-        ApplicationInfo application = new ApplicationInfo { ExecutablePath = executablePath, Title = title, WindowHandle = 1 };
+        ApplicationInfo application = new ApplicationInfo { ExecutablePath = executablePath, Name = Path.GetFileNameWithoutExtension(executablePath), Title = title, WindowHandle = 1 };
         foreach (IDocumentRetreiver retriever in host.GetAllInstances<IDocumentRetreiver>())
         {
             string answer;
