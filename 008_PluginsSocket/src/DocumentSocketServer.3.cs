@@ -7,7 +7,7 @@ namespace Plugins.Socket
     public partial class DocumentSocketServer
     {
 
-        private int _basePort = EmbeddedResources.GetInt(0);
+        private int _basePort = EmbeddedData.GetInt(0);
 
         private WebSocketSharp.Server.WebSocketServer? _server;
 
@@ -16,7 +16,7 @@ namespace Plugins.Socket
             if (_server != null) return;
 
             // For a number of tries, we grab the next port.
-            for (int attempt = 0; attempt < EmbeddedResources.GetInt(4); attempt++)
+            for (int attempt = 0; attempt < EmbeddedData.GetInt(4); attempt++)
             {
 
                 try
@@ -24,7 +24,7 @@ namespace Plugins.Socket
                     _server = new WebSocketSharp.Server.WebSocketServer(
                         Strings.GetString(16355) + (_basePort + attempt)
                     );
-                    _server.Log.Level = (LogLevel)EmbeddedResources.GetInt(3);
+                    _server.Log.Level = (LogLevel)EmbeddedData.GetInt(3);
                     _server.Log.Output = (e, str) =>
                     {
                         Trace.WriteLine(e.ToString());

@@ -9,16 +9,16 @@ namespace Plugins.Socket
         public DocumentSocketServer()
         {
             DocumentCacheById = new LruCache<int?, BrowserMessage>(
-                expireAfterAccess: TimeSpan.FromSeconds(EmbeddedResources.GetDouble(0))
+                expireAfterAccess: TimeSpan.FromSeconds(EmbeddedData.GetDouble(0))
             );
             DocumentCacheByProcessName = new LruCache<string, BrowserMessage>(
-                expireAfterAccess: TimeSpan.FromSeconds(EmbeddedResources.GetDouble(0))
+                expireAfterAccess: TimeSpan.FromSeconds(EmbeddedData.GetDouble(0))
             );
 
             CreateServer();
             System.Timers.Timer checkForLife = new System.Timers.Timer
             {
-                Interval = EmbeddedResources.GetDouble(1),
+                Interval = EmbeddedData.GetDouble(1),
                 AutoReset = true
             };
             checkForLife.Elapsed += Timer_Elapsed;

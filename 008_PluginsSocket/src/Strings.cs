@@ -30,7 +30,7 @@ internal sealed class Strings
 
         private StringTable()
         {
-            Stream stream = ResourceStream.Open(
+            Stream stream = StreamHelper.ep(
                 Assembly.GetExecutingAssembly().GetManifestResourceStream(Decrypt(0))
             );
             BinaryReader reader = new BinaryReader(stream);

@@ -18,6 +18,8 @@ namespace CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking
         public string Name { get; set; }
 
         public int? ProcessId { get; set; }
+
+        public string ProcessName { get; set; }
     }
 
     /// <summary>The process of the foreground window, as the status providers see it.</summary>
