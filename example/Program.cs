@@ -1,17 +1,19 @@
 // Does the host application's part: loads the parts, builds their plug-in classes and asks what they registered.
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System;
 using Applications;
 using CyveTor.Client.Shared.Windows.Win32;
 using CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking;
 using CyveTor.Client.Tracker.Win;
 using Finkit.ManicTime.Shared.ObjectBuilding;
+using Finkit.ManicTime.Shared.Plugins.ServiceProviders.Manager;
 using Finkit.ManicTime.Shared.Plugins;
-using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
+using Microsoft.Extensions.Logging;
+using Plugins.CustomTitle;
 using UIAComWrapper;
 
 public static class ExampleHost
@@ -32,7 +34,10 @@ public static class ExampleHost
                 RegisterApplications(options);
                 RegisterWindow(args[2], options);
                 ServiceContainer host = new ServiceContainer();
+                if (options.TryGetValue("titles", out string rules))
+                    host.RegisterInstance(new PluginContext { CommonDataFolder = rules, LocalDataFolder = rules });
                 StartPlugins(host, TextWriter.Null);
+                RegisterTitleRetriever(host);
                 AskDocument(host, args[1], args[2], Console.Out);
                 return 0;
             default:
@@ -42,7 +47,7 @@ public static class ExampleHost
 
     private static int Usage()
     {
-        Console.Error.WriteLine("usage: plugins | document EXE-PATH TITLE [--autocad DRAWING] [--inventor DOCUMENT] [--automation TREE]");
+        Console.Error.WriteLine("usage: plugins | document EXE-PATH TITLE [--autocad DRAWING] [--inventor DOCUMENT] [--automation TREE] [--titles RULES-FOLDER]");
         return 2;
     }
 
@@ -69,6 +74,17 @@ public static class ExampleHost
         User32.SetWindowText(1, title);
         if (options.TryGetValue("automation", out string tree))
             AutomationTree.Load(1, tree);
+    }
+
+    /// <summary>
+    /// The title-rules plug-in stops at hidden values before it registers its retriever: builds that retriever as
+    /// the plug-in does, with the folders of its context, without the jump-list retriever.
+    /// </summary>
+    private static void RegisterTitleRetriever(ServiceContainer host)
+    {
+        PluginContext context = host.GetInstance<PluginContext>();
+        if (context.CommonDataFolder != null)
+            host.RegisterInstance<IDocumentRetreiver>(new CustomTitleRetreiver(context.CommonDataFolder, context.LocalDataFolder, null));
     }
 
     /// <summary>Loads every part beside this program and builds each of its [Plugin] classes through the host.</summary>
@@ -128,7 +144,7 @@ public static class ExampleHost
     /// <summary>Asks every registered retriever and status provider about one window.</summary>
     public static void AskDocument(ServiceContainer host, string executablePath, string title, TextWriter output)
     {
-        ApplicationInfo application = new ApplicationInfo { ExecutablePath = executablePath, Title = title, WindowHandle = 1 };
+        ApplicationInfo application = new ApplicationInfo { ExecutablePath = executablePath, ProcessName = Path.GetFileNameWithoutExtension(executablePath), Title = title, WindowHandle = 1 };
         foreach (IDocumentRetreiver retriever in host.GetAllInstances<IDocumentRetreiver>())
         {
             string answer;
