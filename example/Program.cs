@@ -1,18 +1,18 @@
 // Does the host application's part: loads the parts, builds their plug-in classes and asks what they registered.
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System;
 using Applications;
 using CyveTor.Client.Shared.Windows.Win32;
 using CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking;
 using CyveTor.Client.Tracker.Win;
 using Finkit.ManicTime.Shared.ObjectBuilding;
-using Finkit.ManicTime.Shared.Plugins.ServiceProviders.Manager;
 using Finkit.ManicTime.Shared.Plugins;
-using Microsoft.Extensions.Logging.Abstractions;
+using Finkit.ManicTime.Shared.Plugins.ServiceProviders.Manager;
 using Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Logging.Abstractions;
 using Plugins.CustomTitle;
 using UIAComWrapper;
 
