@@ -3,6 +3,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using Finkit.ManicTime.Client.ActivityTimelines;
+using Finkit.ManicTime.Plugins;
 using Finkit.ManicTime.Shared.Ioc;
 using Finkit.ManicTime.Shared.ObjectBuilding;
 
@@ -17,6 +19,9 @@ namespace Finkit.ManicTime.Shared.Plugins
     public interface IServiceRegistry
     {
         void RegisterInstance<T>(T instance);
+
+        /// <summary>Registers one instance of T, built when it is first needed.</summary>
+        void RegisterInstance<T>();
     }
 }
 
@@ -37,7 +42,8 @@ namespace Finkit.ManicTime.Shared.ObjectBuilding
 
     /// <summary>
     /// Keeps what plug-ins register and builds a class by resolving its widest public constructor
-    /// from what is registered; an unregistered class is built the same way.
+    /// from what is registered; an unregistered class is built the same way. A constructor that takes
+    /// a value (a string, an array, a struct) that nothing registered is passed over.
     /// </summary>
     public class ServiceContainer : Plugins.IServiceRegistry, IServiceLocator, IObjectBuilder
     {
@@ -48,31 +54,50 @@ namespace Finkit.ManicTime.Shared.ObjectBuilding
             RegisterInstance<Plugins.IServiceRegistry>(this);
             RegisterInstance<IServiceLocator>(this);
             RegisterInstance<IObjectBuilder>(this);
+            TimelineRegistry timelines = new TimelineRegistry();
+            RegisterInstance(timelines);
+            RegisterInstance<ITimelineTypeRegistry>(timelines);
+            RegisterInstance<ISourceTypeRegistry>(timelines);
+            RegisterInstance<ITimelineEntityFactory>(timelines);
+            RegisterInstance<Client.Views.ITimelineFactory>(timelines);
+            RegisterInstance<ITranslator>(new Translator());
         }
 
-        public void RegisterInstance<T>(T instance)
+        public void RegisterInstance<T>(T instance) => Add(typeof(T), instance);
+
+        public void RegisterInstance<T>() => Add(typeof(T), new Lazy<object>(() => Build(typeof(T))));
+
+        private void Add(Type type, object instance)
         {
-            if (!instances.TryGetValue(typeof(T), out List<object> list))
-                instances[typeof(T)] = list = new List<object>();
+            if (!instances.TryGetValue(type, out List<object> list))
+                instances[type] = list = new List<object>();
             list.Add(instance);
         }
 
+        /// <summary>The types that something was registered for, in the order of their first registration.</summary>
+        public IEnumerable<Type> RegisteredTypes => instances.Keys;
+
         public IEnumerable<T> GetAllInstances<T>() =>
-            instances.TryGetValue(typeof(T), out List<object> list) ? list.Cast<T>() : Enumerable.Empty<T>();
+            instances.TryGetValue(typeof(T), out List<object> list) ? list.Select(Resolve).Cast<T>() : Enumerable.Empty<T>();
 
         public T GetInstance<T>() => (T)GetInstance(typeof(T));
 
         public T Build<T>() => (T)Build(typeof(T));
 
         private object GetInstance(Type type) =>
-            instances.TryGetValue(type, out List<object> list) ? list[list.Count - 1] : Build(type);
+            instances.TryGetValue(type, out List<object> list) ? Resolve(list[list.Count - 1]) : Build(type);
+
+        private static object Resolve(object registered) => registered is Lazy<object> lazy ? lazy.Value : registered;
 
         private object Build(Type type)
         {
-            ConstructorInfo constructor = type.GetConstructors().OrderByDescending(c => c.GetParameters().Length).FirstOrDefault()
+            ConstructorInfo constructor = type.GetConstructors().OrderByDescending(c => c.GetParameters().Length)
+                    .FirstOrDefault(c => c.GetParameters().All(p => instances.ContainsKey(p.ParameterType) || IsService(p.ParameterType)))
                 ?? throw new InvalidOperationException($"{type} has no public constructor to build it with.");
             object[] arguments = constructor.GetParameters().Select(p => GetInstance(p.ParameterType)).ToArray();
             return constructor.Invoke(arguments);
         }
+
+        private static bool IsService(Type type) => (type.IsClass || type.IsInterface) && type != typeof(string) && !type.IsArray;
     }
 }

@@ -1,0 +1,31 @@
+// Stands in for the host application's settings, translator and clock.
+using System;
+
+namespace Finkit.ManicTime.Shared.AppSettings
+{
+    public class GlobalAppSettings
+    {
+    }
+}
+
+namespace Finkit.ManicTime.Plugins
+{
+    /// <summary>Turns a key into the current language; this stand-in has no languages and returns the key.</summary>
+    public interface ITranslator
+    {
+        string Translate(string key);
+    }
+
+    public class Translator : ITranslator
+    {
+        public string Translate(string key) => key;
+    }
+}
+
+namespace Finkit.ManicTime.Common.Core
+{
+    public static class Clock
+    {
+        public static DateTimeOffset Now() => DateTimeOffset.Now;
+    }
+}

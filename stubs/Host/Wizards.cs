@@ -1,0 +1,62 @@
+// Stands in for the host application's wizard pages (the add-timeline setup steps) and their view base.
+using System;
+using System.ComponentModel;
+using System.Threading.Tasks;
+using Finkit.ManicTime.Plugins.Timelines;
+
+namespace Finkit.ManicTime.Client.Views
+{
+    /// <summary>What the pages of the add-timeline wizard share: the timeline being edited, or null for a new one.</summary>
+    public class TimelineEditorWizardState
+    {
+        public Timeline Timeline { get; set; }
+    }
+
+    public abstract class WizardModel<TState> : INotifyPropertyChanged
+    {
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public TState State { get; set; }
+
+        public string DisplayName { get; set; }
+
+        public string HelpLink { get; set; }
+
+        public abstract bool IsLastPage { get; }
+
+        public virtual void OnViewLoaded(bool isReloaded)
+        {
+        }
+
+        public abstract Task<bool> CanMoveToNextPage();
+
+        public abstract WizardModel<TState> GetNextPage();
+
+        /// <summary>Tells the view that every property may have changed.</summary>
+        public void Refresh() => OnPropertyChanged(string.Empty);
+
+        protected void OnPropertyChanged(string propertyName) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+    }
+}
+
+namespace Finkit.ManicTime.Common.Core
+{
+    public class DelegateCommand
+    {
+        private readonly Action execute;
+
+        public DelegateCommand(Action execute) => this.execute = execute;
+
+        public bool IsEnabled { get; set; }
+
+        public void Execute() => execute();
+    }
+}
+
+namespace Finkit.ManicTime.Client.Main.Views
+{
+    /// <summary>The base of a plug-in's XAML view: the one WPF type of this stand-in.</summary>
+    public class ViewControl : System.Windows.Controls.UserControl
+    {
+    }
+}
