@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -5,15 +6,10 @@ using System.Reflection;
 using Finkit.ManicTime.Client.Plugins;
 using Finkit.ManicTime.Common;
 using Finkit.ManicTime.Common.Servers.Repositories;
-using Finkit.ManicTime.Common.Threading;
 using Finkit.ManicTime.Plugins;
 using Finkit.ManicTime.Plugins.Activities;
-using Finkit.ManicTime.Plugins.Commands;
-using Finkit.ManicTime.Plugins.Exceptions;
 using Finkit.ManicTime.Plugins.Groups;
-using Finkit.ManicTime.Plugins.Shared;
 using Finkit.ManicTime.Plugins.Timelines;
-using Finkit.ManicTime.Shared.AppEvents;
 using Finkit.ManicTime.Shared.AppSettings;
 using Microsoft.Identity.Client;
 using Newtonsoft.Json;
@@ -54,17 +50,21 @@ namespace ClientPlugins.Timelines.ExchangeCalendar
         {
             // Null-conditionals cover a missing service or a null event list; either way the
             // result is an empty sequence, never null. Every event gets its own group and activity
-            // from the factory. Nothing is filtered by startDate, endDate or query, so all events
-            // are listed.
-            var activities = office365CalenderService?.GetEvents()?
+            // from the factory. The events are those of the days from startDate to endDate, read with
+            // the timeline's stored credentials; nothing is filtered by query.
+            credentials.SetGlobalCredentialsFromTimelineOptions((ExchangeCalendarTimeline)timeline);
+            var activities = office365CalenderService?.GetCalendarItems(
+                    DateOnly.FromDayNumber(startDate).ToDateTime(TimeOnly.MinValue),
+                    DateOnly.FromDayNumber(endDate + 1).ToDateTime(TimeOnly.MinValue),
+                    (ExchangeCalendarTimeline)timeline).Result?
                 .Select(o => new ExchangeCalendarActivity(
                     timelineEntityFactory.Create<Group>(timeline),
                     timelineEntityFactory.Create<Activity>(timeline),
                     o))
                 .OrderBy(a => a.StartTime);
             
-            // OrderBy is deferred, so the events are fetched only when the caller enumerates the
-            // result.
+            // The events are fetched here; OrderBy is deferred, so the activities are built only
+            // when the caller enumerates the result.
             return activities ?? Enumerable.Empty<Activity>();
         }
     }

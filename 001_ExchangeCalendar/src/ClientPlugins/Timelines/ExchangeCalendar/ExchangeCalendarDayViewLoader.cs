@@ -6,12 +6,9 @@ using Finkit.ManicTime.Client.Views.DayView;
 using Finkit.ManicTime.Common.Servers.Repositories;
 using Finkit.ManicTime.Plugins;
 using Finkit.ManicTime.Plugins.Activities;
-using Finkit.ManicTime.Plugins.Commands;
-using Finkit.ManicTime.Plugins.Exceptions;
 using Finkit.ManicTime.Plugins.Folders;
 using Finkit.ManicTime.Plugins.Groups;
 using Finkit.ManicTime.Plugins.Timelines;
-using Finkit.ManicTime.Shared.AppEvents;
 using Finkit.ManicTime.Shared.AppSettings;
 
 namespace ClientPlugins.Timelines.ExchangeCalendar
@@ -48,14 +45,15 @@ namespace ClientPlugins.Timelines.ExchangeCalendar
             {
                 var timelines = timelinesWithTimestamps.Select(a => a.Key).ToArray();
                 // The work runs on a thread-pool task, so onLoadComplete is called off the calling
-                // thread. If GetEvents throws, the task faults and onLoadComplete is never called.
+                // thread. If GetCalendarItems throws, the task faults and onLoadComplete is never called.
                 var process = () =>
                 {
-                    // Events are fetched once per timeline, so every timeline gets its own copy of
-                    // the same events.
+                    // Events are fetched once per timeline, with the credentials stored on that
+                    // timeline.
                     var result = timelines.Select(timeline =>
                     {
-                        var activities = office365CalenderService?.GetEvents()?
+                        credentials.SetGlobalCredentialsFromTimelineOptions((ExchangeCalendarTimeline)timeline);
+                        var activities = office365CalenderService?.GetCalendarItems(fromLocalTime, toLocalTime, (ExchangeCalendarTimeline)timeline).Result?
                             .Select(o => new ExchangeCalendarActivity(
                                 timelineEntityFactory.Create<Group>(timeline),
                                 timelineEntityFactory.Create<Activity>(timeline),

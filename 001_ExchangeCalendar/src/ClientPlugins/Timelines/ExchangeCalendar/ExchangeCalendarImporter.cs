@@ -45,7 +45,7 @@ public static partial class ExchangeCalendarImporter
             {
                 // The password is stored encrypted and is only decrypted here, just before the
                 // call.
-                var rawCalendarItems = GetExchangeCalendarItemsRefreshToken((string)account, decryptPassword((string)password), from, to);
+                var rawCalendarItems = LegacyApi.ExchangeCalendarService.GetCalendarItems((string)account, decryptPassword((string)password), from, to);
                 return ProcessCalendarItems(getNewActivity, getNewGroup, rawCalendarItems.ToArray(), from, to, dayStartShift);
             }
         }
@@ -54,7 +54,7 @@ public static partial class ExchangeCalendarImporter
         // fall through to the token path.
         if (timeline.AccessToken != null)
         {
-            var calendarItems = office365CalenderService.GetCalendarEventsAsync(from, to, timeline).ToArray();
+            var calendarItems = office365CalenderService.GetCalendarItems(from, to, timeline).Result;
             return ProcessOffice365CalendarItems(getNewActivity, getNewGroup, calendarItems, from, to, dayStartShift);
         }
 
@@ -163,27 +163,27 @@ public static partial class ExchangeCalendarImporter
         for (int i = 0; i < calendarItems.Length; i += 1)
         {
             var calendarItem = calendarItems[i];
-            // Unlike the other path, Start.DateTime is compared without ToLocalTime, so the match
+            // Unlike the other path, start.dateTime is compared without ToLocalTime, so the match
             // depends on the time zone that value already carries.
-            if (calendarItem.IsAllDayEvent && from - dayShift != calendarItem.Start.DateTime)
+            if (calendarItem.isAllDay && from - dayShift != calendarItem.start.dateTime)
             {
                 continue;
             }
 
             var activity = getActivity();
-            activity.SetSourceID(@calendarItem.Id);
+            activity.SetSourceID(@calendarItem.id);
             // Location is dereferenced directly here, so a null Location object throws instead of
             // being treated as empty.
-            var location = string.IsNullOrEmpty(calendarItem.Location.DisplayName)
+            var location = string.IsNullOrEmpty(calendarItem.location.displayName)
                 ? ""
-                : string.Concat(StringResources.GetString(11191), calendarItem.Location.DisplayName, StringResources.GetString(11186));
-            var categories = calendarItem.Categories != null && calendarItem.Categories.Count() > 0
-                ? string.Concat(StringResources.GetString(11184), string.Join(StringResources.GetString(11183), calendarItem.Categories), StringResources.GetString(11178))
+                : string.Concat(StringResources.GetString(11191), calendarItem.location.displayName, StringResources.GetString(11186));
+            var categories = calendarItem.categories != null && calendarItem.categories.Count() > 0
+                ? string.Concat(StringResources.GetString(11184), string.Join(StringResources.GetString(11183), calendarItem.categories), StringResources.GetString(11178))
                 : "";
-            activity.DisplayName = string.Concat(calendarItem.Subject, location, categories);
-            activity.Notes = calendarItem.Subject;
+            activity.DisplayName = string.Concat(calendarItem.subject, location, categories);
+            activity.Notes = calendarItem.subject;
             activity.Group = logGroup;
-            if (calendarItem.IsAllDayEvent)
+            if (calendarItem.isAllDay)
             {
                 activity.StartTime = from;
                 activity.EndTime = to;
@@ -193,13 +193,13 @@ public static partial class ExchangeCalendarImporter
             {
                 // Same clamping to the requested range as the other path, using the converted
                 // local time.
-                activity.StartTime = @calendarItem.Start.DateTime.ToLocalTime();
-                if (@calendarItem.Start.DateTime.ToLocalTime() < from)
+                activity.StartTime = @calendarItem.start.dateTime.ToLocalTime();
+                if (@calendarItem.start.dateTime.ToLocalTime() < from)
                 {
                     activity.StartTime = from;
                 }
-                activity.EndTime = @calendarItem.End.DateTime.ToLocalTime();
-                if (@calendarItem.End.DateTime.ToLocalTime() > to)
+                activity.EndTime = @calendarItem.end.dateTime.ToLocalTime();
+                if (@calendarItem.end.dateTime.ToLocalTime() > to)
                 {
                     activity.EndTime = to;
                 }

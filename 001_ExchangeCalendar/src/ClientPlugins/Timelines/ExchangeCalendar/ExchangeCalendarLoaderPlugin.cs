@@ -5,7 +5,6 @@ using ClientPlugins.Timelines.ExchangeCalendar.Wizard;
 
 using Finkit.ManicTime.Client.ActivityTimelines;
 using Finkit.ManicTime.Client.Views;
-using Finkit.ManicTime.Common.Plugins.Data;
 using Finkit.ManicTime.Shared;
 using Finkit.ManicTime.Shared.Ioc;
 using Finkit.ManicTime.Shared.ObjectBuilding;
@@ -45,9 +44,9 @@ public class ExchangeCalendarLoaderPlugin
         var timelineType = new TimelineType(pluginContext, ExchangeCalendarLoaderPluginConstants.TimelineTypeName, () => translator.Translate(NameTranslationKey));
         timelineTypeRegistry.RegisterTimelineType(timelineType);
         // A timeline without a group falls back to a fixed default display name.
-        timelineTypeRegistry.RegisterTimelineFactory(ExchangeCalendarLoaderPluginConstants.TimelineTypeName, () => new ExchangeCalendarTimeline(timelineType, ExchangeCalendarLoaderPluginConstants.TimelineTypeName, ExchangeCalendarLoaderPluginConstants.TimelineTypeName, (a) => a.Group?.Name ?? $"Exchange Calendar"));
+        timelineTypeRegistry.RegisterTimelineFactory(ExchangeCalendarLoaderPluginConstants.TimelineTypeName, () => new ExchangeCalendarTimeline(timelineType, ExchangeCalendarLoaderPluginConstants.TimelineTypeName, ExchangeCalendarLoaderPluginConstants.TimelineTypeName, (a) => a.Group?.DisplayName ?? $"Exchange Calendar"));
 
-        timelineTypeRegistry.RegisterTimelineEntityFactory<SingleGroupActivity>(ExchangeCalendarLoaderPluginConstants.TimelineTypeName, () => new SingleGroupActivity(null));
+        timelineTypeRegistry.RegisterTimelineEntityFactory<SingleGroupActivity>(ExchangeCalendarLoaderPluginConstants.TimelineTypeName, () => new SingleGroupActivity());
         // The fetcher and the day view loader are built once here and shared for all uses of this
         // type.
         sourceTypeRegistry.RegisterSourceFetcher(ExchangeCalendarLoaderPluginConstants.TimelineTypeName, objectBuilder.Build<ExchangeCalendarActivityFetcher>());
@@ -56,7 +55,7 @@ public class ExchangeCalendarLoaderPlugin
         sourceType.AddHelpTip(Finkit.ManicTime.Common.WebTopics.HelpAddExchangeTimeline, translator.Translate(@"ManicTime.Plugin.ExchangeCalendar.Docs.Title"), () => translator.Translate(@"ManicTime.Plugin.ExchangeCalendar.Docs.WebLink"));
         sourceTypeRegistry.RegisterSourceType(sourceType);
         var dayViewLoader = objectBuilder.Build<ExchangeCalendarDayViewLoader>();
-        sourceTypeRegistry.RegisterTimelineDayViewActivityLoader(ExchangeCalendarLoaderPluginConstants.TimelineTypeName, dayViewLoader);
+        sourceTypeRegistry.RegisterDayViewLoader(ExchangeCalendarLoaderPluginConstants.TimelineTypeName, dayViewLoader);
         // A fresh setup view model is resolved on each invocation of the step.
         sourceTypeRegistry.RegisterSetupStep(ExchangeCalendarLoaderPluginConstants.TimelineTypeName, () => serviceLocator.GetInstance<AddExchangeCalendarSourceTimelineViewModel>());
     }

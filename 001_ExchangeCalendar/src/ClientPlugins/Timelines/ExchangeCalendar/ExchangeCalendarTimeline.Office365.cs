@@ -10,6 +10,8 @@ namespace ClientPlugins.Timelines.ExchangeCalendar
 	/// </summary>
 	public class Office365Credentials
 	{
+		internal const String LogSenderComponentName = "ExchangeCalendar";
+
 		public Office365Credentials(DateTimeOffset validUntilUtc, String accessToken, String email, Byte[] serializedTokenCache)
 		{
 			this.ValidUntilUtc = validUntilUtc;

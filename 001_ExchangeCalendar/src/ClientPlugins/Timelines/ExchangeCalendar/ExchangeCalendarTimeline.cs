@@ -58,6 +58,15 @@ public class ExchangeCalendarTimeline : Timeline
     }
 
     /// <summary>
+    /// The user name of the signed-in account.
+    /// </summary>
+    public string UserName
+    {
+        get => this.GetPropertyValueOrDefault<string>("ExchangeCalendar.UserName");
+        set => this.SetProperty("ExchangeCalendar.UserName", value);
+    }
+
+    /// <summary>
     /// The Id of the Exchange Calendar
     /// </summary>
     public string ExchangeCalendarId

@@ -3,8 +3,7 @@ using Microsoft.Identity.Client;
 using System.Linq;
 using System;
 using System.IO;
-using Oblatix.ManicTime.Client.Desktop.DataIntegration;
-using Oblatix.ManicTime.Common;
+using Finkit.ManicTime.Common;
 
 namespace ClientPlugins.Timelines.ExchangeCalendar
 {
@@ -21,7 +20,7 @@ namespace ClientPlugins.Timelines.ExchangeCalendar
 
         public async Task AuthenticateAsync()
         {
-            IPublicClientApplication publicClientApplication = PublicClientApplicationBuilder.Create(Office365Credentials.ClientId)
+            IPublicClientApplication publicClientApplication = PublicClientApplicationBuilder.Create(AuthenticationConstants.ClientId)
                     .WithRedirectUri("https://login.microsoftonline.com/common/oauth2/nativeclient")
                     .Build();
 
@@ -42,7 +41,7 @@ namespace ClientPlugins.Timelines.ExchangeCalendar
             {
                 // Loaded before either branch so the cache callbacks and SaveAuthData see the
                 // bytes stored with the plugin.
-                data = globalCredentials.GetPluginData();
+                data = globalCredentials.SerializedTokenCache;
 
                 if (shouldAuthenticate)
                 {
@@ -50,7 +49,7 @@ namespace ClientPlugins.Timelines.ExchangeCalendar
                 }
                 else
                 {
-                    var firstAccessToken = PublicClientApplicationBuilder.Create(Office365Credentials.ClientId)
+                    var firstAccessToken = PublicClientApplicationBuilder.Create(AuthenticationConstants.ClientId)
                     .WithRedirectUri("https://login.microsoftonline.com/common/oauth2/nativeclient")
                     .Build();
 
@@ -84,7 +83,7 @@ namespace ClientPlugins.Timelines.ExchangeCalendar
                 }
                 else
                 {
-                    ExceptionHandler.Instance.HandleException(exception);
+                    Log.Error(exception);
                 }
             }
         }
@@ -99,7 +98,7 @@ namespace ClientPlugins.Timelines.ExchangeCalendar
                 }
                 catch (Exception exception)
                 {
-                    Log.SendLog.Debug(exception);
+                    Log.Debug(exception);
 
                     try
                     {
@@ -109,7 +108,7 @@ namespace ClientPlugins.Timelines.ExchangeCalendar
                     }
                     catch (Exception clearException)
                     {
-                        Log.SendLog.Debug(clearException);
+                        Log.Debug(clearException);
                     }
                 }
             }

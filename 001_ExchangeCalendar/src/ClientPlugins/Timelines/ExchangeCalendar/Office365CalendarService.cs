@@ -34,6 +34,11 @@ namespace ClientPlugins.Timelines.ExchangeCalendar
         }
 
         /// <summary>
+        /// The address of the calendar service, which the calendar view request is sent to.
+        /// </summary>
+        public string ServiceAddress { get; set; } = "https://outlook.office.com/api/v2.0";
+
+        /// <summary>
         /// Gets calendar items from Office 365.
         /// </summary>
         /// <param name="from">Date from.</param>
@@ -54,7 +59,7 @@ namespace ClientPlugins.Timelines.ExchangeCalendar
                 c.DefaultRequestHeaders.Authorization = authorization;
                 // The dates are inserted with DateTime's default ToString, so the query text
                 // depends on the current culture and is not URL-encoded here.
-                var response = await c.GetAsync($"https://outlook.office.com/api/v2.0/me/calendarview?startDateTime={from}&endDateTime={to}").ConfigureAwait(false);
+                var response = await c.GetAsync($"{ServiceAddress}/me/calendarview?startDateTime={from}&endDateTime={to}").ConfigureAwait(false);
                 responseBuilder = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
                 // The body is read before the status check so the error message can include the
                 // service's response.
@@ -80,16 +85,16 @@ namespace ClientPlugins.Timelines.ExchangeCalendar
         private async Task EnsureAuthenticated(ExchangeCalendarTimeline timeline)
         {
             var refreshMargin = TimeSpan.FromMinutes(1);
-            var expirationDate = this.globCredentials.ExpirationDate;
+            var expirationDate = this.globCredentials.ValidUntilUtc;
             if (expirationDate < DateTime.Now.Add(refreshMargin))
             {
-                if (this.globCredentials.TokenCache == null)
+                if (this.globCredentials.SerializedTokenCache == null)
                 {
-                    await this.authentication.SignInUserInteractive().ConfigureAwait(false);
+                    await this.authentication.AuthenticateAsync().ConfigureAwait(false);
                 }
                 else
                 {
-                    await this.authentication.SignInUserSilent(false).ConfigureAwait(false);
+                    await this.authentication.RefreshTokenSilentlyAsync(false).ConfigureAwait(false);
                 }
 
                 // Renewed credentials are saved only when a timeline is passed; otherwise they
@@ -104,11 +109,11 @@ namespace ClientPlugins.Timelines.ExchangeCalendar
         private void UpdateTimeline(ExchangeCalendarTimeline timeline)
         {
             timeline.AccessToken = this.globCredentials.AccessToken;
-            timeline.ExpirationDate = this.globCredentials.ExpirationDate.ToString();
+            timeline.ValidUntilUtc = this.globCredentials.ValidUntilUtc.ToString();
             // The token cache bytes are stored on the timeline as an int array, one element per
             // byte, e.g. bytes 0x01 0xFF become 1 and 255.
-            timeline.TokenCache = this.globCredentials.TokenCache.Select(b => (int)b).ToArray();
-            timeline.UserName = this.globCredentials.UserName;
+            timeline.SerializedTokenCache = this.globCredentials.SerializedTokenCache.Select(b => (int)b).ToArray();
+            timeline.UserName = this.globCredentials.Email;
             // Blocks on the update call; the returned UpdateDate is copied back so the caller's
             // timeline object matches what the timelines client now holds.
             Timeline updatedTimeline = this.timelinesMessageClient.UpdateTimeline(timeline, CancellationToken.None).Result;

@@ -127,7 +127,7 @@ namespace ClientPlugins.Timelines.ExchangeCalendar.Wizard
 			DisplayName = Properties.Resources.ResourceManager.GetString(StringResources.GetString(12001));
 			Title = Properties.Resources.ResourceManager.GetString(StringResources.GetString(12001));
 			UpdateInterval = StringResources.GetString(11821);
-			HtmlHelpTopic = WebTopics.HelpAddExchangeTimeline;
+			HelpLink = WebTopics.HelpAddExchangeTimeline;
 			IsAuthSuccess = false;
 			DelegateCommand item = new DelegateCommand(TestConnection);
 			item.IsEnabled = true;
@@ -140,13 +140,13 @@ namespace ClientPlugins.Timelines.ExchangeCalendar.Wizard
 			if (State.Timeline == null)
 				return;
 
-			Title = string.IsNullOrEmpty(State.Timeline.Name)
+			Title = string.IsNullOrEmpty(State.Timeline.Title)
 				? Properties.Resources.ResourceManager.GetString(StringResources.GetString(11810))
-				: State.Timeline.Name;
+				: State.Timeline.Title;
 			ExchangeCalendarTimeline timeline = (ExchangeCalendarTimeline)State.Timeline;
 			UpdateInterval = State.Timeline.UpdateInterval.TotalMinutes.ToString();
 			if (timeline.UserName != null)
-				_credentials.ConfigureCredentials(timeline);
+				_credentials.SetGlobalCredentialsFromTimelineOptions(timeline);
 			_isEditing = true;
 			Refresh();
 		}
@@ -157,14 +157,14 @@ namespace ClientPlugins.Timelines.ExchangeCalendar.Wizard
 			ConnectionStatusVisible = false;
 			try
 			{
-				await _authentication.Authenticate(!_isEditing).ConfigureAwait(false);
+				await _authentication.RefreshTokenSilentlyAsync(!_isEditing).ConfigureAwait(false);
 				await _calendarService.GetCalendarItems(Clock.Now().DateTime, Clock.Now().DateTime, null);
 				IsAuthSuccess = true;
 			}
 			catch (Exception ex)
 			{
 				Error = ex;
-				ExceptionLogger.Log(ex);
+				Log.Error(ex);
 				ConnectionStatusVisible = true;
 				IsAuthSuccess = false;
 			}
