@@ -4,11 +4,20 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using Applications;
+using ClientPlugins.Timelines.ExchangeCalendar;
 using CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking;
 using CyveTor.Client.Tracker.Win;
+using Finkit.ManicTime.Client.ActivityTimelines;
+using Finkit.ManicTime.Client.Plugins;
+using Finkit.ManicTime.Client.Views.DayView;
+using Finkit.ManicTime.Plugins;
+using Finkit.ManicTime.Plugins.Activities;
+using Finkit.ManicTime.Plugins.Timelines;
 using Finkit.ManicTime.Shared.ObjectBuilding;
 using Finkit.ManicTime.Shared.Plugins;
+using Office365;
 
 public static class ExampleHost
 {
@@ -30,6 +39,13 @@ public static class ExampleHost
                 StartPlugins(host, TextWriter.Null);
                 AskDocument(host, args[1], args[2], Console.Out);
                 return 0;
+            case "timeline" when args.Length >= 4:
+                ServiceContainer timelineHost = new ServiceContainer();
+                StartPlugins(timelineHost, TextWriter.Null);
+                (Timeline timeline, IDisposable standIn) = OpenTimeline(timelineHost, args[1], options);
+                using (standIn)
+                    ShowTimeline(timelineHost, timeline, DateTime.Parse(args[2]), DateTime.Parse(args[3]), Console.Out);
+                return 0;
             default:
                 return Usage();
         }
@@ -38,6 +54,7 @@ public static class ExampleHost
     private static int Usage()
     {
         Console.Error.WriteLine("usage: plugins | document EXE-PATH TITLE [--autocad DRAWING] [--inventor DOCUMENT]");
+        Console.Error.WriteLine("       timeline TYPE FROM TO [--events FILE] [--token STORED-TOKEN] [--accept SERVICE-TOKEN]");
         return 2;
     }
 
@@ -61,6 +78,7 @@ public static class ExampleHost
     /// <summary>Loads every part beside this program and builds each of its [Plugin] classes through the host.</summary>
     public static void StartPlugins(ServiceContainer host, TextWriter output)
     {
+        TimelineRegistry timelines = host.GetInstance<TimelineRegistry>();
         foreach (string file in Directory.GetFiles(AppContext.BaseDirectory, "*.dll").OrderBy(f => f))
         {
             Assembly part = Assembly.LoadFrom(file);
@@ -70,6 +88,7 @@ public static class ExampleHost
             {
                 output.WriteLine($"{plugin.FullName}:");
                 int before = host.GetAllInstances<IDocumentRetreiver>().Count() + host.GetAllInstances<IApplicationStatusProvider>().Count();
+                int registeredBefore = timelines.Registered.Count, servicesBefore = host.RegisteredTypes.Count();
                 try
                 {
                     typeof(IObjectBuilder).GetMethod(nameof(IObjectBuilder.Build)).MakeGenericMethod(plugin).Invoke(host, null);
@@ -79,6 +98,10 @@ public static class ExampleHost
                     output.WriteLine($"  stopped: {Innermost(e)}");
                 }
                 PrintRegistered(host, output, before);
+                foreach (Type service in host.RegisteredTypes.Skip(servicesBefore).Except(new[] { typeof(IDocumentRetreiver), typeof(IApplicationStatusProvider) }))
+                    output.WriteLine($"  service: {service.FullName}");
+                foreach ((string what, string typeName, object value) in timelines.Registered.Skip(registeredBefore))
+                    output.WriteLine($"  {what}: {typeName} {Describe(value)}");
             }
         }
     }
@@ -110,6 +133,14 @@ public static class ExampleHost
             output.WriteLine($"  {(service is IDocumentRetreiver ? "document retriever" : "status provider")}: {service.GetType().FullName}");
     }
 
+    private static string Describe(object registered) => registered switch
+    {
+        Delegate create => create.Method.ReturnType.Name.Split('`')[0],
+        TimelineType type => type.Title,
+        SourceType source => $"{source.Title}, order {source.Order}, help tip {source.HelpTopic}: {source.HelpTitle} ({source.GetHelpLink()})",
+        _ => registered.GetType().FullName
+    };
+
     /// <summary>Asks every registered retriever and status provider about one window.</summary>
     public static void AskDocument(ServiceContainer host, string executablePath, string title, TextWriter output)
     {
@@ -132,4 +163,65 @@ public static class ExampleHost
         foreach (IApplicationStatusProvider provider in host.GetAllInstances<IApplicationStatusProvider>())
             output.WriteLine($"{provider.GetType().FullName}: status {provider.GetApplicationStatus(process, application.WindowHandle)?.ToString() ?? "none"}");
     }
+
+    /// <summary>
+    /// Creates a timeline of that type through its registered factory and starts the stand-ins that it
+    /// reads: for the Exchange calendar, the calendar service on 127.0.0.1 (its events --events, the token
+    /// that it accepts --accept) and the credentials stored on the timeline (--token, valid for an hour).
+    /// </summary>
+    public static (Timeline, IDisposable) OpenTimeline(ServiceContainer host, string typeName, Dictionary<string, string> options)
+    {
+        Timeline timeline = host.GetInstance<TimelineRegistry>().CreateTimeline(typeName);
+        if (timeline is not ExchangeCalendarTimeline exchange)
+            return (timeline, null);
+        exchange.AccessToken = options.GetValueOrDefault("token", "stored-token");
+        exchange.ValidUntilUtc = DateTimeOffset.UtcNow.AddHours(1).ToString("o");
+        exchange.SerializedTokenCache = new int[0];
+        CalendarServer server = new CalendarServer(options["events"], options.GetValueOrDefault("accept", exchange.AccessToken));
+        host.GetInstance<Office365CalendarService>().ServiceAddress = server.Address;
+        return (timeline, server);
+    }
+
+    /// <summary>Runs the timeline's day view loader over [from, to] and its activity fetcher over the same days, and prints the activities.</summary>
+    public static void ShowTimeline(ServiceContainer host, Timeline timeline, DateTime from, DateTime to, TextWriter output)
+    {
+        TimelineRegistry timelines = host.GetInstance<TimelineRegistry>();
+        output.WriteLine("day view:");
+        PrintActivities(() => LoadDayView(timelines.Get<IDayViewLoader>(timeline.TypeName), timeline, from, to).Activities, output);
+        output.WriteLine("search:");
+        PrintActivities(() => Search(timelines.Get<IActivityFetcher>(timeline.TypeName), timeline, from, to).ToArray(), output);
+    }
+
+    private static void PrintActivities(Func<Activity[]> load, TextWriter output)
+    {
+        try
+        {
+            foreach (Activity activity in load())
+                output.WriteLine($"  {activity.StartTime:yyyy-MM-dd HH:mm} - {activity.EndTime:yyyy-MM-dd HH:mm}  {activity.DisplayName}");
+        }
+        catch (Exception e)
+        {
+            output.WriteLine($"  error: {Innermost(e).GetType().Name}: {Innermost(e).Message}");
+        }
+    }
+
+    /// <summary>The loader's result for the timeline; a loader that does not call back within five seconds gives a TimeoutException.</summary>
+    public static DayViewLoadResult LoadDayView(IDayViewLoader loader, Timeline timeline, DateTime from, DateTime to)
+    {
+        TaskCompletionSource<DayViewLoadResult> loaded = new TaskCompletionSource<DayViewLoadResult>();
+        loader.BeginLoad(new Dictionary<Timeline, object> { [timeline] = null }, from, to, (results, error) =>
+        {
+            if (error != null)
+                loaded.TrySetException(error);
+            else
+                loaded.TrySetResult(results[timeline]);
+        });
+        if (!loaded.Task.Wait(TimeSpan.FromSeconds(5)))
+            throw new TimeoutException("The day view loader did not call back.");
+        return loaded.Task.Result;
+    }
+
+    /// <summary>The fetcher's activities for the days of [from, to).</summary>
+    public static IEnumerable<Activity> Search(IActivityFetcher fetcher, Timeline timeline, DateTime from, DateTime to) =>
+        fetcher.Enumerate(timeline, DateOnly.FromDateTime(from).DayNumber, DateOnly.FromDateTime(to.AddTicks(-1)).DayNumber, "", false);
 }
