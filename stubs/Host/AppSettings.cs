@@ -52,11 +52,11 @@ namespace Finkit.ManicTime.Shared
                 }
                 catch (Exception e)
                 {
-                    Log.Exception(e);
+                    Log.Error(e);
                 }
             }
 
-            public void OnError(Exception error) => Log.Exception(error);
+            public void OnError(Exception error) => Log.Error(error);
 
             public void OnCompleted()
             {

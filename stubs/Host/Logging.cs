@@ -1,13 +1,14 @@
-// Stands in for the host application's logger: it writes to the trace listeners.
+// Stands in for the host application's log: it writes to the standard error stream.
 using System;
-using System.Diagnostics;
 
 namespace Finkit.ManicTime.Shared.Logging
 {
     public static class Log
     {
-        public static void Exception(Exception exception) => Trace.TraceError(exception.ToString());
+        public static void Error(Exception exception) => Console.Error.WriteLine($"error: {exception}");
 
-        public static void Info(string format, params object[] args) => Trace.TraceInformation(format, args);
+        public static void Debug(Exception exception) => Console.Error.WriteLine($"debug: {exception}");
+
+        public static void Info(string format, params object[] arguments) => Console.Error.WriteLine("info: " + string.Format(format, arguments));
     }
 }

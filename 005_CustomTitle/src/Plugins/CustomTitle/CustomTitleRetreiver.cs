@@ -188,7 +188,7 @@ namespace Plugins.CustomTitle
 				}
 				catch (Exception ex)
 				{
-					Log.Exception(ex);
+					Log.Error(ex);
 				}
 			}
 			return null;
@@ -235,7 +235,7 @@ namespace Plugins.CustomTitle
 			}
 			catch (System.Exception ex)
 			{
-				Log.Exception(ex);
+				Log.Error(ex);
 			}
 		}
 
@@ -273,7 +273,7 @@ namespace Plugins.CustomTitle
 			}
 			catch (Exception ex)
 			{
-				Log.Exception(ex);
+				Log.Error(ex);
 				return new TitleRule[0];
 			}
 		}

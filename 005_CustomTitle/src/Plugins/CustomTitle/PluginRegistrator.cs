@@ -79,7 +79,7 @@ public class PluginRegistrator : IDisposable
         }
         catch (Exception exc)
         {
-            Log.Exception(exc);
+            Log.Error(exc);
         }
     }
 
@@ -96,7 +96,7 @@ public class PluginRegistrator : IDisposable
         }
         catch (Exception exc)
         {
-            Log.Exception(exc);
+            Log.Error(exc);
         }
     }
 
