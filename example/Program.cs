@@ -202,7 +202,8 @@ public static class ExampleHost
     /// </summary>
     public static (Timeline, IDisposable) OpenTimeline(ServiceContainer host, string typeName, Dictionary<string, string> options)
     {
-        Timeline timeline = host.GetInstance<TimelineRegistry>().CreateTimeline(typeName);
+        TimelineRegistry timelines = host.GetInstance<TimelineRegistry>();
+        Timeline timeline = timelines.CreateTimeline(timelines.Registered.Select(r => r.TypeName).FirstOrDefault(t => t.EndsWith("/" + typeName)) ?? typeName);
         if (timeline is not ExchangeCalendarTimeline exchange)
             return (timeline, null);
         exchange.AccessToken = options.GetValueOrDefault("token", "stored-token");

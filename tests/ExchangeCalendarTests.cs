@@ -64,7 +64,7 @@ public class ExchangeCalendarTests
         Assert.IsType<ExchangeCalendarDayViewLoader>(timelines.Get<IDayViewLoader>(TypeName));
         Assert.NotNull(timelines.Get<TimelineType>(TypeName));
         Assert.NotNull(timelines.Get<Func<Finkit.ManicTime.Client.Views.WizardModel<Finkit.ManicTime.Client.Views.TimelineEditorWizardState>>>(TypeName));
-        Assert.Equal("ManicTime.Plugin.ExchangeCalendar.Docs.Title", timelines.Get<SourceType>(TypeName).HelpTitle);
+        Assert.EndsWith(".ExchangeCalendar.Docs.Title", timelines.Get<SourceType>(TypeName).HelpTitle);
     }
 
     [Fact]

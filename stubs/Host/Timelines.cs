@@ -113,7 +113,7 @@ namespace Finkit.ManicTime.Client.ActivityTimelines
 
         void RegisterSourceFetcher(string typeName, IActivityFetcher fetcher);
 
-        void RegisterDayViewLoader(string typeName, IDayViewLoader dayViewLoader);
+        void RegisterTimelineDayViewActivityLoader(string typeName, IDayViewLoader dayViewLoader);
 
         void RegisterSetupStep(string typeName, Func<WizardModel<TimelineEditorWizardState>> createStep);
     }
@@ -133,7 +133,7 @@ namespace Finkit.ManicTime.Client.ActivityTimelines
 
         public void RegisterSourceFetcher(string typeName, IActivityFetcher fetcher) => Registered.Add(("activity fetcher", typeName, fetcher));
 
-        public void RegisterDayViewLoader(string typeName, IDayViewLoader dayViewLoader) => Registered.Add(("day view loader", typeName, dayViewLoader));
+        public void RegisterTimelineDayViewActivityLoader(string typeName, IDayViewLoader dayViewLoader) => Registered.Add(("day view loader", typeName, dayViewLoader));
 
         public void RegisterSetupStep(string typeName, Func<WizardModel<TimelineEditorWizardState>> createStep) => Registered.Add(("setup step", typeName, createStep));
 

@@ -20,7 +20,7 @@ namespace Finkit.ManicTime.Client.Views
 
         public string DisplayName { get; set; }
 
-        public string HelpLink { get; set; }
+        public string HtmlHelpTopic { get; set; }
 
         public abstract bool IsLastPage { get; }
 

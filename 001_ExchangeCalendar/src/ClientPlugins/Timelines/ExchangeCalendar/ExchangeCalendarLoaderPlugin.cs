@@ -55,7 +55,7 @@ public class ExchangeCalendarLoaderPlugin
         sourceType.AddHelpTip(Finkit.ManicTime.Common.WebTopics.HelpAddExchangeTimeline, translator.Translate(@"ManicTime.Plugin.ExchangeCalendar.Docs.Title"), () => translator.Translate(@"ManicTime.Plugin.ExchangeCalendar.Docs.WebLink"));
         sourceTypeRegistry.RegisterSourceType(sourceType);
         var dayViewLoader = objectBuilder.Build<ExchangeCalendarDayViewLoader>();
-        sourceTypeRegistry.RegisterDayViewLoader(ExchangeCalendarLoaderPluginConstants.TimelineTypeName, dayViewLoader);
+        sourceTypeRegistry.RegisterTimelineDayViewActivityLoader(ExchangeCalendarLoaderPluginConstants.TimelineTypeName, dayViewLoader);
         // A fresh setup view model is resolved on each invocation of the step.
         sourceTypeRegistry.RegisterSetupStep(ExchangeCalendarLoaderPluginConstants.TimelineTypeName, () => serviceLocator.GetInstance<AddExchangeCalendarSourceTimelineViewModel>());
     }

@@ -128,7 +128,7 @@ namespace ClientPlugins.Timelines.ExchangeCalendar.Wizard
 			DisplayName = Properties.Resources.ResourceManager.GetString(StringResources.GetString(12001));
 			Title = Properties.Resources.ResourceManager.GetString(StringResources.GetString(12001));
 			UpdateInterval = StringResources.GetString(11821);
-			HelpLink = WebTopics.HelpAddExchangeTimeline;
+			HtmlHelpTopic = WebTopics.HelpAddExchangeTimeline;
 			IsAuthSuccess = false;
 			DelegateCommand item = new DelegateCommand(TestConnection);
 			item.IsEnabled = true;
