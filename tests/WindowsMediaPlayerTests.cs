@@ -1,4 +1,7 @@
 using System;
+using System.IO;
+using System.Reflection;
+using System.Reflection.Emit;
 using CyveTor.Client.Plugins.WindowsMediaPlayer;
 using CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking;
 using Finkit.ManicTime.Shared.ObjectBuilding;
@@ -7,8 +10,22 @@ using Xunit;
 
 public class WindowsMediaPlayerTests
 {
+    // Players of file major version 12 and 11, on both sides of the split: assemblies that carry that file version.
+    private static readonly string Players = Directory.CreateTempSubdirectory().FullName;
+
+    static WindowsMediaPlayerTests()
+    {
+        foreach (string version in new[] { "12", "11" })
+        {
+            PersistedAssemblyBuilder player = new PersistedAssemblyBuilder(new AssemblyName("wmplayer"), typeof(object).Assembly,
+                new[] { new CustomAttributeBuilder(typeof(AssemblyFileVersionAttribute).GetConstructor(new[] { typeof(string) }), new object[] { version + ".0.0.0" }) });
+            player.DefineDynamicModule("wmplayer");
+            player.Save(Directory.CreateDirectory(Path.Combine(Players, version)).FullName + "/wmplayer.exe");
+        }
+    }
+
     private static ApplicationInfo Player(string folder, IntPtr windowHandle) =>
-        new ApplicationInfo { ExecutablePath = AppContext.BaseDirectory + folder + "/wmplayer.exe", WindowHandle = windowHandle };
+        new ApplicationInfo { ExecutablePath = Path.Combine(Players, folder, "wmplayer.exe"), WindowHandle = windowHandle };
 
     [Fact]
     public void EachPlayerVersionIsReadByItsOwnRetriever()
