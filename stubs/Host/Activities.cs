@@ -72,7 +72,8 @@ namespace Finkit.ManicTime.Client.Views.DayView
 {
     public class DayViewLoadResult
     {
-        public DayViewLoadResult(Activity[] activities, Folder[] folders)
+        /// <param name="timestamp">The timeline's value for its next load (as in timelinesWithTimestamps); none is kept here.</param>
+        public DayViewLoadResult(Activity[] activities, Folder[] folders, object timestamp = null)
         {
             Activities = activities;
             Folders = folders;

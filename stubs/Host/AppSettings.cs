@@ -23,6 +23,9 @@ namespace Finkit.ManicTime.Shared.AppSettings
 
         public T Get<T>(string key) => default;
 
+        /// <summary>The time zone of the user's home location: unset here, so the machine's own. The callers leave both options empty.</summary>
+        public TimeZoneInfo GetHomeLocation(object unset, bool unsetFlag) => TimeZoneInfo.Local;
+
         public IDisposable Subscribe(IObserver<IGlobalAppSettingsSnapshot> observer) => new NoChanges();
 
         private sealed class NoChanges : IDisposable

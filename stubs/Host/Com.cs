@@ -1,9 +1,12 @@
-// Stands in for the host application's COM helpers, over a running-object table that a program fills.
+// Stands in for the host application's COM helpers, over a running-object table that a program fills, and its
+// colour helpers (a colour is an int, 0xRRGGBB).
 using System;
 using System.Collections.Generic;
 using System.Dynamic;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Security.Cryptography;
+using System.Text;
 using CyveTor.Client.Tracker.Win;
 
 namespace CyveTor.Client.Tracker.Win
@@ -38,6 +41,15 @@ namespace Finkit.ManicTime.Shared
         {
             if (Marshal.IsComObject(application))
                 Marshal.FinalReleaseComObject(application);
+        }
+
+        public static int ColorToRgb(byte red, byte green, byte blue) => red << 16 | green << 8 | blue;
+
+        /// <summary>A colour picked from the text's hash: the same text always gets the same colour.</summary>
+        public static int GetColorFromString(string text)
+        {
+            byte[] hash = SHA256.HashData(Encoding.UTF8.GetBytes(text));
+            return ColorToRgb(hash[0], hash[1], hash[2]);
         }
     }
 }

@@ -15,6 +15,18 @@ namespace Finkit.ManicTime.Plugins
             Order = order;
         }
 
+        /// <summary>Whether another source's name wins over this one's when both offer one.</summary>
+        public enum FetchSourceNamePriorityLevel
+        {
+            Lower
+        }
+
+        /// <param name="namePriority">Whose source name wins; the stand-in names no source, so it is not kept.</param>
+        public SourceType(string typeName, Func<string> getTitle, FetchSourceNamePriorityLevel namePriority)
+            : this(typeName, getTitle, 0)
+        {
+        }
+
         public string TypeName { get; }
 
         public string Title => getTitle();
@@ -33,6 +45,13 @@ namespace Finkit.ManicTime.Plugins
             HelpTitle = title;
             GetHelpLink = getLink;
         }
+
+        // What the host's add-timeline list shows beside the source: nothing here shows it, so none is kept.
+        public SourceType WithAddViaApiInfo(string helpTopic) => this;
+
+        public SourceType WithHelpSectionName(string sectionName) => this;
+
+        public SourceType WithInfoMessageFunc(Func<string> getInfoMessage) => this;
     }
 }
 
@@ -42,5 +61,7 @@ namespace Finkit.ManicTime.Common
     public static class WebTopics
     {
         public const string HelpAddExchangeTimeline = nameof(HelpAddExchangeTimeline);
+
+        public const string HelpAddOutlookTimeline = nameof(HelpAddOutlookTimeline);
     }
 }

@@ -28,6 +28,9 @@ namespace Finkit.ManicTime.Plugins.Timelines
         public string TypeName { get; }
 
         public string Title => getTitle();
+
+        /// <summary>Whether the host lets the user edit the timeline's activities by hand; nothing here reads it.</summary>
+        public TimelineType WithHandsOnControl(bool handsOnControl) => this;
     }
 
     /// <summary>A timeline of a registered type; what a plug-in stores on it is kept in its properties.</summary>
@@ -48,6 +51,10 @@ namespace Finkit.ManicTime.Plugins.Timelines
         public Group Group { get; set; }
 
         public TimeSpan UpdateInterval { get; set; }
+
+        public string ImageFile { get; set; }
+
+        public string UniqueTimelineKey { get; set; }
 
         public DateTime UpdateDate { get; set; }
 
@@ -72,6 +79,7 @@ namespace Finkit.ManicTime.Client.Views
 {
     public interface ITimelineFactory
     {
+        Timeline CreateTimeline(string typeName, string title);
     }
 }
 
@@ -141,8 +149,13 @@ namespace Finkit.ManicTime.Client.ActivityTimelines
         public T Get<T>(string typeName) where T : class =>
             Registered.Where(r => r.TypeName == typeName).Select(r => r.Value).OfType<T>().LastOrDefault();
 
-        public Timeline CreateTimeline(string typeName) =>
-            (Get<Func<Timeline>>(typeName) ?? throw new ArgumentException($"No timeline type {typeName} is registered."))();
+        /// <summary>A new timeline of the type, through the factory that the type registered, with that title.</summary>
+        public Timeline CreateTimeline(string typeName, string title = null)
+        {
+            Timeline timeline = (Get<Func<Timeline>>(typeName) ?? throw new ArgumentException($"No timeline type {typeName} is registered."))();
+            timeline.Title = title;
+            return timeline;
+        }
 
         /// <summary>Through the factory that the timeline's type registered for T, else a plain T.</summary>
         public T Create<T>(Timeline timeline) =>

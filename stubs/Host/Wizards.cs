@@ -1,5 +1,6 @@
 // Stands in for the host application's wizard pages (the add-timeline setup steps) and their view base.
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Threading.Tasks;
 using Finkit.ManicTime.Plugins.Timelines;
@@ -10,6 +11,10 @@ namespace Finkit.ManicTime.Client.Views
     public class TimelineEditorWizardState
     {
         public Timeline Timeline { get; set; }
+
+        public List<Timeline> NewTimelines { get; } = new List<Timeline>();
+
+        public List<Timeline> ChangedTimelines { get; } = new List<Timeline>();
     }
 
     public abstract class WizardModel<TState> : INotifyPropertyChanged
@@ -21,6 +26,9 @@ namespace Finkit.ManicTime.Client.Views
         public string DisplayName { get; set; }
 
         public string HtmlHelpTopic { get; set; }
+
+        /// <summary>The image that the user picked for the timeline, or null.</summary>
+        public string ImagePath { get; set; }
 
         public abstract bool IsLastPage { get; }
 
