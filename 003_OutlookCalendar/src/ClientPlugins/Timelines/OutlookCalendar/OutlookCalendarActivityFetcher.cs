@@ -1,14 +1,10 @@
 using Finkit.ManicTime.Client.Plugins;
 using Finkit.ManicTime.Plugins;
-using Finkit.ManicTime.Client.Aspects;
-using Finkit.ManicTime.Client.Utils;
-using Finkit.ManicTime.Client.Views.Base;
 using Finkit.ManicTime.Plugins.Activities;
 using Finkit.ManicTime.Plugins.Folders;
 using Finkit.ManicTime.Plugins.Groups;
 using Finkit.ManicTime.Plugins.Timelines;
 using Finkit.ManicTime.Shared.AppSettings;
-using Finkit.ManicTime.Shared.Services.SocketFileServer;
 using Finkit.ManicTime.Shared.Utils;
 using System.Collections.Generic;
 using System.Linq;
@@ -45,13 +41,13 @@ namespace ClientPlugins.Timelines.OutlookCalendar
 
                 // Each day runs from midnight to the next midnight at the home location's offset,
                 // so every appointment is grouped under its home-location day.
-                var activities = OutlookCalendarReader.GetActivities(outlookCalendarTimeline.Calendars, outlookCalendarTimeline.IncludeAllDayEvents,
+                var activities = OutlookCalendarImporter.GetEvents(outlookCalendarTimeline.OutlookCalendars, outlookCalendarTimeline.UseCategories,
                     () => _timelineEntityFactory.Create<Group>(outlookCalendarTimeline),
                     () => _timelineEntityFactory.Create<Activity>(outlookCalendarTimeline),
                     DateUtils.FromDayNumber(day, offset), DateUtils.FromDayNumber(day + 1, offset), offset);
                 // Within a day, later starts come first, matching the newest-first order across
                 // days.
-                foreach (var activity in activities.OrderByDescending(x => x.Start))
+                foreach (var activity in activities.OrderByDescending(x => x.StartTime))
                 {
                     yield return activity;
                 }

@@ -1,5 +1,4 @@
 using Finkit.ManicTime.Client.Plugins;
-using Finkit.ManicTime.Client.Utils;
 using Finkit.ManicTime.Client.Views.DayView;
 using Finkit.ManicTime.Plugins;
 using Finkit.ManicTime.Plugins.Activities;
@@ -7,7 +6,7 @@ using Finkit.ManicTime.Plugins.Folders;
 using Finkit.ManicTime.Plugins.Groups;
 using Finkit.ManicTime.Plugins.Timelines;
 using Finkit.ManicTime.Shared.AppSettings;
-using Finkit.ManicTime.Shared.Services.SocketFileServer;
+using Finkit.ManicTime.Shared.Logging;
 using Finkit.ManicTime.Shared.Utils;
 using System;
 using System.Collections.Generic;
@@ -54,7 +53,7 @@ namespace ClientPlugins.Timelines.OutlookCalendar
                             onLoadComplete(new[] { timelineTaggableMachine }.ToDictionary(x => x,
                                                 x =>
                                                 new DayViewLoadResult(
-                                                    OutlookCalendarReader.GetActivities(timeline.Calendars, timeline.IncludeAllDayEvents,
+                                                    OutlookCalendarImporter.GetEvents(timeline.OutlookCalendars, timeline.UseCategories,
                                                             () => _timelineEntityFactory.Create<Group>(timeline),
                                                             () => _timelineEntityFactory.Create<Activity>(timeline),
                                                             fromLocalTime, toLocalTime, DateUtils.GetOffsetForTimeZone(_globalAppSettings.GetHomeLocation(null, false))),

@@ -7,6 +7,7 @@ using System.IO;
 using System.Reflection;
 using Finkit.ManicTime.Plugins.Activities;
 using Finkit.ManicTime.Plugins.Groups;
+using Finkit.ManicTime.Shared.Logging;
 
 namespace ClientPlugins.Timelines.OutlookCalendar;
 
@@ -66,9 +67,9 @@ public static class OutlookCalendarImporter
                 {
                     Group group = getNewGroup();
                     group.DisplayName = masterCategory.Name;
-                    group.Identification = group.DisplayName;
-                    group.DisplayColor = OutlookGroups.MapOutlookColorToColor((int)masterCategory.Color);
-                    group.CustomField = group.DisplayName;
+                    group.SetSourceID(group.DisplayName);
+                    group.Color = OutlookGroups.MapOutlookColorToColor((int)masterCategory.Color);
+                    group.DisplayKey = group.DisplayName;
 
                     groups.Add(group);
                 }
@@ -83,13 +84,13 @@ public static class OutlookCalendarImporter
             string calendarItems = $"[MessageClass]='IPM.Appointment' AND ([Start] <= '{to.ToString(ResourceStrings.GetString(8820))}' AND [End] >= '{from.ToString(ResourceStrings.GetString(8820))}')";
             foreach(OutlookCalendar outlookCalendar in outlookCalendars)
             {
-                dynamic calendarFolder = outlookCalendar.StoreId is null ? oNamespace.GetDefaultFolder(olFolderCalendar) : session.GetFolderFromID(outlookCalendar.StoreId);
+                dynamic calendarFolder = outlookCalendar.CalendarId is null ? oNamespace.GetDefaultFolder(olFolderCalendar) : session.GetFolderFromID(outlookCalendar.CalendarId);
                 dynamic calendarItemCollection = calendarFolder.Items;
                 Group calendarGroup = getNewGroup();
-                calendarGroup.DisplayColor = outlookCalendar.Color;
+                calendarGroup.Color = outlookCalendar.Color;
                 calendarGroup.DisplayName = outlookCalendar.Name;
-                calendarGroup.Identification = calendarGroup.DisplayName;
-                calendarGroup.CustomField = outlookCalendar.StoreId;
+                calendarGroup.SetSourceID(calendarGroup.DisplayName);
+                calendarGroup.DisplayKey = outlookCalendar.CalendarId;
                 // Each calendar becomes the fallback group for its own appointments. Category
                 // groups are shared by all calendars.
                 groups.SetDefaultGroup(calendarGroup);
@@ -117,7 +118,7 @@ public static class OutlookCalendarImporter
                         string body = item.Body;
                         SingleGroupActivity activity = (SingleGroupActivity)getNewActivity();
 
-                        activity.Identification = entryId;
+                        activity.SetSourceID(entryId);
                         activity.DisplayName = eventSubject + (string.IsNullOrEmpty(eventDetail) ? "" : $" ({eventDetail})");
                         string categoryNames = item.Categories;
                         if(useCategories)
@@ -133,28 +134,28 @@ public static class OutlookCalendarImporter
                             {
                                 Group extraGroup = getNewGroup();
                                 extraGroup.DisplayName = eventName;
-                                extraGroup.Identification = extraGroup.DisplayName;
-                                extraGroup.DisplayColor = Tools.GetColorFromString(eventName);
-                                extraGroup.CustomField = eventName;
+                                extraGroup.SetSourceID(extraGroup.DisplayName);
+                                extraGroup.Color = Tools.GetColorFromString(eventName);
+                                extraGroup.DisplayKey = eventName;
 
                                 extraGroups.Add(eventName.GetHashString(), extraGroup);
                             }
                             activity.Group = extraGroups[eventName.GetHashString()];
                         }
-                        activity.Comment = string.IsNullOrEmpty(location) && string.IsNullOrEmpty(body) ? "" : (string.IsNullOrEmpty(location) ? body : (string.IsNullOrEmpty(body) ? $"Location: {location}" : $"Location: {location}{Environment.NewLine}{body}"));
+                        activity.Notes = string.IsNullOrEmpty(location) && string.IsNullOrEmpty(body) ? "" : (string.IsNullOrEmpty(location) ? body : (string.IsNullOrEmpty(body) ? $"Location: {location}" : $"Location: {location}{Environment.NewLine}{body}"));
 
                         if(allDayEvent)
                         {
-                            activity.StartTime = from.ToISO8601String();
-                            activity.EndTime = to.ToISO8601String();
-                            activity.IsAllDay = true;
+                            activity.StartTime = from;
+                            activity.EndTime = to;
+                            activity.IsActive = false;
                         }
                         else
                         {
                             // Clips to the range. For example, 08:00 to 10:00 with from at 09:00
                             // is stored as 09:00 to 10:00.
-                            activity.StartTime = (eventStart < from ? from : eventStart).ToISO8601String();
-                            activity.EndTime = (to < eventEnd ? to : eventEnd).ToISO8601String();
+                            activity.StartTime = eventStart < from ? from : eventStart;
+                            activity.EndTime = to < eventEnd ? to : eventEnd;
                         }
                         result.Add(activity);
                     }
@@ -229,7 +230,7 @@ public static class OutlookCalendarImporter
                     outlookCalendars.Add(new OutlookCalendarFolder()
                     {
                         Name = path,
-                        StoreId = storeId,
+                        Id = storeId,
                     });
                 }
                 dynamic subFolder = f.Folders;

@@ -6,7 +6,6 @@ using Finkit.ManicTime.Plugins.Activities;
 using Finkit.ManicTime.Plugins.Timelines;
 using Finkit.ManicTime.Client.ActivityTimelines;
 using Finkit.ManicTime.Shared.Ioc;
-using Finkit.ManicTime.Client.Core.Interfaces;
 using Finkit.ManicTime.Shared.Plugins;
 using Finkit.ManicTime.Shared.Plugins.ServiceProviders.Manager;
 using Finkit.ManicTime.Common;
@@ -30,17 +29,17 @@ public class OutlookCalendarLoaderPlugin
         this.translator = translator;
         var dayViewLoader = objectBuilder.Build<OutlookCalendarDayViewLoader>();
         // The title is a delegate, so it is translated when shown rather than once at start-up.
-        var timelineType = new TimelineType(pluginContext.PluginId, nameof(OutlookCalendarLoaderPlugin), () => this.translator.Translate("Manictime.Plugin.OutlookCalendar.Title")).WithHandsOnControl(true);
+        var timelineType = new TimelineType(pluginContext, nameof(OutlookCalendarLoaderPlugin), () => this.translator.Translate("Manictime.Plugin.OutlookCalendar.Title")).WithHandsOnControl(true);
         timelineTypeRegistry.RegisterTimelineType(timelineType);
 
-        // Each timeline's display name comes from its owner's display name with spaces trimmed.
-        timelineTypeRegistry.RegisterTimelineFactory(nameof(OutlookCalendarLoaderPlugin), () => new OutlookCalendarTimeline(timelineType, ResourceStrings.GetString(8227), ResourceStrings.GetString(8217), timeline => timeline.Owner.DisplayName.Trim()));
+        // Each timeline's display name comes from its group's display name with spaces trimmed.
+        timelineTypeRegistry.RegisterTimelineFactory(nameof(OutlookCalendarLoaderPlugin), () => new OutlookCalendarTimeline(timelineType, ResourceStrings.GetString(8227), ResourceStrings.GetString(8217), timeline => timeline.Group.DisplayName.Trim()));
         // Entities are SingleGroupActivity. The importer casts getNewActivity's result to this
         // type, so the two must stay in step.
         timelineTypeRegistry.RegisterTimelineEntityFactory(nameof(OutlookCalendarLoaderPlugin), () => new SingleGroupActivity());
 
-        sourceTypeRegistry.RegisterDayViewLoader(nameof(OutlookCalendarLoaderPlugin), dayViewLoader);
-        sourceTypeRegistry.RegisterSourceType(nameof(OutlookCalendarLoaderPlugin), serviceLocator.GetInstance<AddOutlookCalendarSourceTimelineViewModel>);
+        sourceTypeRegistry.RegisterTimelineDayViewActivityLoader(nameof(OutlookCalendarLoaderPlugin), dayViewLoader);
+        sourceTypeRegistry.RegisterSetupStep(nameof(OutlookCalendarLoaderPlugin), serviceLocator.GetInstance<AddOutlookCalendarSourceTimelineViewModel>);
 
         // The lower name priority makes other sources win when both offer a source name.
         var sourceType = 
@@ -53,6 +52,6 @@ public class OutlookCalendarLoaderPlugin
                 .WithInfoMessageFunc(() => translator.Translate("OlonnaRT-18220"));
         sourceTypeRegistry.RegisterSourceType(sourceType);
 
-        sourceTypeRegistry.RegisterSource(nameof(OutlookCalendarLoaderPlugin), objectBuilder.Build<OutlookCalendarActivityFetcher>());
+        sourceTypeRegistry.RegisterSourceFetcher(nameof(OutlookCalendarLoaderPlugin), objectBuilder.Build<OutlookCalendarActivityFetcher>());
     }
 }

@@ -4,15 +4,16 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 
-using Oblatix.ManicTime.Client.Views;
-using Oblatix.ManicTime.Common;
-using Oblatix.ManicTime.Common.Core;
-using Oblatix.ManicTime.Plugins;
-using Oblatix.ManicTime.Plugins.Activities;
-using Oblatix.ManicTime.Plugins.Groups;
-using Oblatix.ManicTime.Shared;
-using Oblatix.ManicTime.Shared.AppSettings;
-using Oblatix.ManicTime.Shared.Helpers;
+using Finkit.ManicTime.Client.Views;
+using Finkit.ManicTime.Common;
+using Finkit.ManicTime.Common.Core;
+using Finkit.ManicTime.Plugins;
+using Finkit.ManicTime.Plugins.Activities;
+using Finkit.ManicTime.Plugins.Groups;
+using Finkit.ManicTime.Shared;
+using Finkit.ManicTime.Shared.AppSettings;
+using Finkit.ManicTime.Shared.Helpers;
+using Finkit.ManicTime.Shared.Utils;
 
 namespace ClientPlugins.Timelines.OutlookCalendar.Wizard
 {
@@ -108,7 +109,7 @@ namespace ClientPlugins.Timelines.OutlookCalendar.Wizard
             DisplayName = PluginResources.DefaultValue_Title;
             Title = PluginResources.DefaultValue_Title;
             UpdateInterval = PluginResources.DefaultValue_UpdateInterval;
-            HelpUrl = WebTopics.HelpAddOutlookTimeline;
+            HtmlHelpTopic = WebTopics.HelpAddOutlookTimeline;
             UseCategories = true;
         }
 
@@ -116,7 +117,7 @@ namespace ClientPlugins.Timelines.OutlookCalendar.Wizard
         {
             base.OnViewLoaded(isReloaded);
 
-            var outlookCalendarFolders = OutlookCalendarApi.GetOutlookCalendars();
+            var outlookCalendarFolders = OutlookCalendarImporter.GetAllCalendarFolders();
             var availableCalendars = outlookCalendarFolders.Select(x => new OutlookCalendarModelItem { Folder = x }).ToList();
             OutlookCalendars = availableCalendars;
 
@@ -159,7 +160,7 @@ namespace ClientPlugins.Timelines.OutlookCalendar.Wizard
         {
             if (State.Timeline == null)
             {
-                return ColorHelper.FromRgb(0, 120, 215);
+                return Tools.ColorToRgb(0, 120, 215);
             }
 
             // SingleOrDefault throws if the stored timeline holds the same calendar id twice. That
@@ -170,7 +171,7 @@ namespace ClientPlugins.Timelines.OutlookCalendar.Wizard
                 return calendar.Color;
             }
 
-            return ColorHelper.FromRgb(0, 120, 215);
+            return Tools.ColorToRgb(0, 120, 215);
         }
 
         private bool SaveTimeline()
@@ -191,7 +192,7 @@ namespace ClientPlugins.Timelines.OutlookCalendar.Wizard
                 {
                     // A new timeline uses Title as both its name and its unique key, so two new
                     // timelines with the same title get the same key.
-                    timeline = (OutlookCalendarTimeline)timelineFactory.Create(Title, Title);
+                    timeline = (OutlookCalendarTimeline)timelineFactory.CreateTimeline(nameof(OutlookCalendarLoaderPlugin), Title);
                     timeline.UniqueTimelineKey = Title;
                 }
                 else { timeline = (OutlookCalendarTimeline)State.Timeline; }
@@ -209,24 +210,24 @@ namespace ClientPlugins.Timelines.OutlookCalendar.Wizard
                 // Test-loads the next day of entries for the selected calendars. An exception
                 // here, such as the mail client being unreachable, is caught below and blocks the
                 // page.
-                TimelineEntityCreater.CreateActivities(
+                OutlookCalendarImporter.GetEvents(
                     selectedTimelineCalendars,
                     UseCategories,
                     () => timelineEntityFactory.Create<Group>(timeline),
                     () => timelineEntityFactory.Create<Activity>(timeline),
                     Clock.Now().DateTime,
                     Clock.Now().AddDays(1).DateTime,
-                    OutlookCalendarApi.GetCategoryNamesOwnerIsMe(globalAppSettings.GetLastSelectedCategoryNames(null, false)));
+                    DateUtils.GetOffsetForTimeZone(globalAppSettings.GetHomeLocation(null, false)));
 
                 // A timeline that came from State is reported as updated, and one created on this
                 // page is reported as added. Only one of the two lists gets it.
                 if (State.Timeline == null)
                 {
-                    State.AddedTimelines.Add(timeline);
+                    State.NewTimelines.Add(timeline);
                 }
                 else
                 {
-                    State.UpdatedTimelines.Add(timeline);
+                    State.ChangedTimelines.Add(timeline);
                 }
 
                 return true;
