@@ -168,7 +168,7 @@ public static class ExampleHost
     {
         Delegate create => create.Method.ReturnType.Name.Split('`')[0],
         TimelineType type => type.Title,
-        SourceType source => $"{source.Title}, order {source.Order}, help tip {source.HelpTopic}: {source.HelpTitle} ({source.GetHelpLink()})",
+        SourceType source => $"{source.Title}, order {source.Order}, help tip {source.HelpTopic}: {source.HelpTitle} ({source.GetHelpLink?.Invoke()})",
         _ => registered.GetType().FullName
     };
 
