@@ -121,7 +121,7 @@ public static class ExampleHost
                 int registeredBefore = timelines.Registered.Count, servicesBefore = host.RegisteredTypes.Count();
                 try
                 {
-                    typeof(IObjectBuilder).GetMethod(nameof(IObjectBuilder.Build)).MakeGenericMethod(plugin).Invoke(host, null);
+                    typeof(IObjectBuilder).GetMethod(nameof(IObjectBuilder.Build)).MakeGenericMethod(plugin).Invoke(host, new object[] { new ConstructorParameter[0] });
                 }
                 catch (TargetInvocationException e)
                 {

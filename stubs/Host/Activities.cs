@@ -72,7 +72,8 @@ namespace Finkit.ManicTime.Client.Views.DayView
 {
     public class DayViewLoadResult
     {
-        public DayViewLoadResult(Activity[] activities, Folder[] folders)
+        /// <param name="timestamp">What the loader gives back for the timeline's timestamp; the calendar parts give none.</param>
+        public DayViewLoadResult(Activity[] activities, Folder[] folders, object timestamp = null)
         {
             Activities = activities;
             Folders = folders;

@@ -23,6 +23,11 @@ namespace Finkit.ManicTime.Shared.AppSettings
 
         public T Get<T>(string key) => default;
 
+        /// <summary>The home time zone: this machine's, as no setting changes it.</summary>
+        public TimeZoneInfo GetHomeLocation(string unset, bool refresh) => TimeZoneInfo.Local;
+
+        public TimelineUtilities TimelineUtilities { get; } = new TimelineUtilities();
+
         public IDisposable Subscribe(IObserver<IGlobalAppSettingsSnapshot> observer) => new NoChanges();
 
         private sealed class NoChanges : IDisposable
@@ -31,6 +36,14 @@ namespace Finkit.ManicTime.Shared.AppSettings
             {
             }
         }
+    }
+
+    /// <summary>Converts between the timeline's day numbers and the local times that they start at.</summary>
+    public class TimelineUtilities
+    {
+        public DateTime ConvertFromLocalDate(int localDate) => DateOnly.FromDayNumber(localDate).ToDateTime(TimeOnly.MinValue, DateTimeKind.Local);
+
+        public int GetDate(DateTime time) => DateOnly.FromDateTime(time).DayNumber;
     }
 }
 

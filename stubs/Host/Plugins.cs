@@ -37,7 +37,15 @@ namespace Finkit.ManicTime.Shared.ObjectBuilding
 {
     public interface IObjectBuilder
     {
-        T Build<T>();
+        /// <summary>Builds a T; a constructor parameter of one of those names gets that value.</summary>
+        T Build<T>(params ConstructorParameter[] parameters);
+    }
+
+    public class ConstructorParameter(string name, object value)
+    {
+        public string Name { get; } = name;
+
+        public object Value { get; } = value;
     }
 
     /// <summary>
@@ -82,19 +90,21 @@ namespace Finkit.ManicTime.Shared.ObjectBuilding
 
         public T GetInstance<T>() => (T)GetInstance(typeof(T));
 
-        public T Build<T>() => (T)Build(typeof(T));
+        public T Build<T>(params ConstructorParameter[] parameters) => (T)Build(typeof(T), parameters);
 
         private object GetInstance(Type type) =>
             instances.TryGetValue(type, out List<object> list) ? Resolve(list[list.Count - 1]) : Build(type);
 
         private static object Resolve(object registered) => registered is Lazy<object> lazy ? lazy.Value : registered;
 
-        private object Build(Type type)
+        private object Build(Type type, ConstructorParameter[] parameters = null)
         {
+            parameters ??= new ConstructorParameter[0];
             ConstructorInfo constructor = type.GetConstructors().OrderByDescending(c => c.GetParameters().Length)
-                    .FirstOrDefault(c => c.GetParameters().All(p => instances.ContainsKey(p.ParameterType) || IsService(p.ParameterType)))
+                    .FirstOrDefault(c => c.GetParameters().All(p => instances.ContainsKey(p.ParameterType) || IsService(p.ParameterType) || parameters.Any(n => n.Name == p.Name)))
                 ?? throw new InvalidOperationException($"{type} has no public constructor to build it with.");
-            object[] arguments = constructor.GetParameters().Select(p => GetInstance(p.ParameterType)).ToArray();
+            object[] arguments = constructor.GetParameters()
+                .Select(p => parameters.FirstOrDefault(n => n.Name == p.Name) is ConstructorParameter given ? given.Value : GetInstance(p.ParameterType)).ToArray();
             return constructor.Invoke(arguments);
         }
 

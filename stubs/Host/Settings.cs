@@ -1,4 +1,4 @@
-// Stands in for the host application's translator and clock.
+// Stands in for the host application's translator, clock and settings provider.
 using System;
 
 namespace Finkit.ManicTime.Plugins
@@ -20,5 +20,14 @@ namespace Finkit.ManicTime.Common.Core
     public static class Clock
     {
         public static DateTimeOffset Now() => DateTimeOffset.Now;
+    }
+}
+
+namespace Finkit.ManicTime.Shared.Settings
+{
+    /// <summary>Keeps settings per user and per timeline.</summary>
+    public interface ISettingsProvider
+    {
+        object GetUserSettings(string id);
     }
 }

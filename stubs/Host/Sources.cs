@@ -21,6 +21,9 @@ namespace Finkit.ManicTime.Plugins
 
         public int Order { get; }
 
+        /// <summary>The image shown beside the source's title, as the plug-in gives it.</summary>
+        public object Logo { get; set; }
+
         public string HelpTopic { get; private set; }
 
         public string HelpTitle { get; private set; }
@@ -42,5 +45,7 @@ namespace Finkit.ManicTime.Common
     public static class WebTopics
     {
         public const string HelpAddExchangeTimeline = nameof(HelpAddExchangeTimeline);
+
+        public const string HelpAddGoogleTimeline = nameof(HelpAddGoogleTimeline);
     }
 }

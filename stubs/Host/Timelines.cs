@@ -41,7 +41,9 @@ namespace Finkit.ManicTime.Plugins.Timelines
 
         public TimelineType TimelineType { get; }
 
-        public string TypeName { get; }
+        public string TypeName { get; set; }
+
+        public string Id { get; set; }
 
         public string Title { get; set; }
 
@@ -72,6 +74,20 @@ namespace Finkit.ManicTime.Client.Views
 {
     public interface ITimelineFactory
     {
+        Timeline CreateTimeline(string typeName, string title = null);
+    }
+}
+
+namespace Finkit.ManicTime.Plugins.Queries
+{
+    /// <summary>The start of a day (a day number) on the timeline, as a local time.</summary>
+    public class TimelinePosition
+    {
+        private readonly DateTime time;
+
+        public TimelinePosition(int date, Shared.AppSettings.GlobalAppSettings settings) => time = settings.TimelineUtilities.ConvertFromLocalDate(date);
+
+        public static implicit operator DateTime(TimelinePosition position) => position.time;
     }
 }
 
@@ -141,8 +157,12 @@ namespace Finkit.ManicTime.Client.ActivityTimelines
         public T Get<T>(string typeName) where T : class =>
             Registered.Where(r => r.TypeName == typeName).Select(r => r.Value).OfType<T>().LastOrDefault();
 
-        public Timeline CreateTimeline(string typeName) =>
-            (Get<Func<Timeline>>(typeName) ?? throw new ArgumentException($"No timeline type {typeName} is registered."))();
+        public Timeline CreateTimeline(string typeName, string title = null)
+        {
+            Timeline timeline = (Get<Func<Timeline>>(typeName) ?? throw new ArgumentException($"No timeline type {typeName} is registered."))();
+            timeline.Title = title;
+            return timeline;
+        }
 
         /// <summary>Through the factory that the timeline's type registered for T, else a plain T.</summary>
         public T Create<T>(Timeline timeline) =>

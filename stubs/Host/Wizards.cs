@@ -1,8 +1,10 @@
 // Stands in for the host application's wizard pages (the add-timeline setup steps) and their view base.
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Threading.Tasks;
 using Finkit.ManicTime.Plugins.Timelines;
+using Finkit.ManicTime.Shared.Logging;
 
 namespace Finkit.ManicTime.Client.Views
 {
@@ -10,6 +12,12 @@ namespace Finkit.ManicTime.Client.Views
     public class TimelineEditorWizardState
     {
         public Timeline Timeline { get; set; }
+
+        /// <summary>The timelines that the pages created, for the host to add.</summary>
+        public List<Timeline> NewTimelines { get; } = new List<Timeline>();
+
+        /// <summary>The edited timelines, for the host to save.</summary>
+        public List<Timeline> ChangedTimelines { get; } = new List<Timeline>();
     }
 
     public abstract class WizardModel<TState> : INotifyPropertyChanged
@@ -22,6 +30,11 @@ namespace Finkit.ManicTime.Client.Views
 
         public string HtmlHelpTopic { get; set; }
 
+        public bool IsBusy { get; set; }
+
+        /// <summary>Whether the wizard may finish on this page.</summary>
+        public bool Finished { get; set; }
+
         public abstract bool IsLastPage { get; }
 
         public virtual void OnViewLoaded(bool isReloaded)
@@ -32,10 +45,31 @@ namespace Finkit.ManicTime.Client.Views
 
         public abstract WizardModel<TState> GetNextPage();
 
+        /// <summary>Called when the person cancels the wizard.</summary>
+        protected virtual void OnCancel()
+        {
+        }
+
+        /// <summary>Asks the wizard's window to close; there is no window here.</summary>
+        protected void SendCancelMessage(MessageButtons buttons)
+        {
+        }
+
         /// <summary>Tells the view that every property may have changed.</summary>
         public void Refresh() => OnPropertyChanged(string.Empty);
 
         protected void OnPropertyChanged(string propertyName) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+    }
+
+    public enum MessageButtons
+    {
+        Cancel
+    }
+
+    /// <summary>Shows an error to the person; here it goes to the log.</summary>
+    public static class ErrorPresenter
+    {
+        public static void Show(Exception exception) => Log.Error(exception);
     }
 }
 
