@@ -4,6 +4,7 @@ using System.Linq;
 using Finkit.ManicTime.Client.Plugins;
 using Finkit.ManicTime.Plugins;
 using Finkit.ManicTime.Plugins.Activities;
+using Finkit.ManicTime.Plugins.Groups;
 using Finkit.ManicTime.Plugins.Queries;
 using Finkit.ManicTime.Plugins.Timelines;
 using Finkit.ManicTime.Shared.AppSettings;
@@ -28,7 +29,7 @@ namespace ClientPlugins.Timelines.GoogleCalendar
         {
             // The timeline must be a GoogleCalendarTimeline; any other type throws
             // InvalidCastException when enumeration starts.
-            var timelineId = ((GoogleCalendarTimeline)timeline).Id;
+            var timelineKey = GoogleCalendarTimeline.GetTimelineKey((GoogleCalendarTimeline)timeline);
             var from = (int)_globalAppSettings.TimelineUtilities.GetDate(_globalAppSettings.TimelineUtilities.ConvertFromLocalDate(startDate));
             // Walks days from endDate down to from, so days come out newest first; with each day
             // also sorted newest first, the whole sequence is newest first. If endDate is below
@@ -38,7 +39,7 @@ namespace ClientPlugins.Timelines.GoogleCalendar
                 // Each day is fetched as the half-open range [date, date + 1). The group and
                 // activity factories are passed as lambdas, so the importer decides when and how
                 // many entities to create.
-                foreach (var activity in _googleCalendarImporter.GetCalendarActivities(timelineId, () => _timelineEntityFactory.Create<Group>(timeline), () => _timelineEntityFactory.Create<Activity>(timeline), null, new TimelinePosition(date, _globalAppSettings), new TimelinePosition(date + 1, _globalAppSettings)).OrderByDescending(a => a.TimeInterval.StartTime))
+                foreach (var activity in _googleCalendarImporter.GetEvents(timelineKey, () => _timelineEntityFactory.Create<Group>(timeline), () => _timelineEntityFactory.Create<Activity>(timeline), GoogleCalendarTimeline.GetCalendarIds((GoogleCalendarTimeline)timeline), new TimelinePosition(date, _globalAppSettings), new TimelinePosition(date + 1, _globalAppSettings)).OrderByDescending(a => a.StartTime))
                 {
                     yield return activity;
                 }

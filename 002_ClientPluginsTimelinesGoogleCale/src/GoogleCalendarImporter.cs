@@ -30,16 +30,16 @@ public class GoogleCalendarImporter
                 GoogleLoaderUtils.SetKey(currentGroup, g.Id);
                 GoogleLoaderUtils.SetDisplayKey(currentGroup, GoogleLoaderUtils.GetKey(currentGroup));
                 GoogleLoaderUtils.SetColor(currentGroup, g.Color);
-                GoogleLoaderUtils.SetTitle(currentGroup, g.Name);
+                GoogleLoaderUtils.SetTitle(currentGroup, g.Title);
 
                 // The same offset is used for every group, so it is read again for each calendar
                 // but does not change the result.
-                var currentOffset = GoogleLoaderUtils.GetUtcOffset(globalAppSettings.GetOptional(null, false));
+                var currentOffset = GoogleLoaderUtils.GetUtcOffset(globalAppSettings.GetHomeLocation(null, false));
 
                 // All-day events are kept only when their dates cover the whole range once it is
                 // moved by the UTC offset. One that covers only part of the range is dropped.
-                return g.Events
-                .Where(b => !b.IsAllDay || (b.Start.Date <= from - currentOffset && b.End.Date >= to - currentOffset))
+                return g.CalendarEvents
+                .Where(b => !b.IsAllDay || (b.StartTime.Date <= from - currentOffset && b.EndTime.Date >= to - currentOffset))
                 .Select(x =>
                 {
                     var currentEvent = createActivity();
@@ -47,7 +47,7 @@ public class GoogleCalendarImporter
                     GoogleLoaderUtils.SetTitle(currentEvent, x.Summary);
                     // The location is added to the sublabel only when it is not empty, placed
                     // between two looked-up strings.
-                    GoogleLoaderUtils.SetSublabel(currentEvent, x.Description + (!string.IsNullOrEmpty(x.Location) ? StringLookup.GetString(17634) + x.Location + StringLookup.GetString(17610) : ""));
+                    GoogleLoaderUtils.SetSublabel(currentEvent, x.Description + (!string.IsNullOrEmpty(x.Location) ? StringResources.GetString(17634) + x.Location + StringResources.GetString(17610) : ""));
 
                     GoogleLoaderUtils.SetGroup(currentEvent, currentGroup);
                     GoogleLoaderUtils.SetKey(currentEvent, x.Id);
@@ -56,8 +56,8 @@ public class GoogleCalendarImporter
                     // over 09:00 to 17:00 becomes 09:00 to 12:00.
                     if (!x.IsAllDay)
                     {
-                        GoogleLoaderUtils.SetStartTime(currentEvent, GoogleLoaderUtils.ToLocalTime(from > x.Start ? from : x.Start));
-                        GoogleLoaderUtils.SetEndTime(currentEvent, GoogleLoaderUtils.ToLocalTime(to < x.End ? to : x.End));
+                        GoogleLoaderUtils.SetStartTime(currentEvent, GoogleLoaderUtils.ToLocalTime(from > x.StartTime ? from : x.StartTime));
+                        GoogleLoaderUtils.SetEndTime(currentEvent, GoogleLoaderUtils.ToLocalTime(to < x.EndTime ? to : x.EndTime));
                     }
                     else
                     {

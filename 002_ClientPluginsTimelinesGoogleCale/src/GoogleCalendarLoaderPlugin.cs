@@ -1,14 +1,14 @@
-using Oblatix.ManicTime.Client.ActivityTimelines;
-using Oblatix.ManicTime.Client.Views;
-using Oblatix.ManicTime.Common;
-using Oblatix.ManicTime.Plugins;
-using Oblatix.ManicTime.Plugins.Activities;
-using Oblatix.ManicTime.Plugins.Timelines;
-using Oblatix.ManicTime.Shared.Ioc;
-using Oblatix.ManicTime.Shared.ObjectBuilding;
-using Oblatix.ManicTime.Shared.Plugins;
-using Oblatix.ManicTime.Shared.Plugins.ServiceProviders.Manager;
-using Oblatix.ManicTime.Shared.Settings;
+using Finkit.ManicTime.Client.ActivityTimelines;
+using Finkit.ManicTime.Client.Views;
+using Finkit.ManicTime.Common;
+using Finkit.ManicTime.Plugins;
+using Finkit.ManicTime.Plugins.Activities;
+using Finkit.ManicTime.Plugins.Timelines;
+using Finkit.ManicTime.Shared.Ioc;
+using Finkit.ManicTime.Shared.ObjectBuilding;
+using Finkit.ManicTime.Shared.Plugins;
+using Finkit.ManicTime.Shared.Plugins.ServiceProviders.Manager;
+using Finkit.ManicTime.Shared.Settings;
 using ClientPlugins.Timelines.GoogleCalendar.Wizard;
 using Google.Apis.Calendar.v3.Data;
 
@@ -54,22 +54,20 @@ namespace ClientPlugins.Timelines.GoogleCalendar
 
 			// The source gets its name, logo, setup wizard, an activity fetcher and a help link to
 			// the page for adding this timeline.
-			sourceTypeRegistry.RegisterSourceType(SourceTypeName,
+			SourceType sourceType = new SourceType(SourceTypeName,
 				() => translator.Translate("ManicTime.Plugin.GoogleCalendar.Name"),
-				Resources.GoogleCalendarLogo,
-				() => serviceLocator.GetInstance<AddGoogleCalendarTimelineViewModel>(),
-				objectBuilder.Build<GoogleCalendarActivityFetcher>(),
-				new HelpLinkTimelineType(
-					new SourceType(SourceTypeName,
-						() => translator.Translate("ManicTime.Plugin.MicrosoftCalendarSource.Help"),
-						10,
-						LanguageAwareHelpLinkBuilder.BuildLink(WebTopics.HelpAddGoogleTimeline, "")),
-					() => translator.Translate("ManicTime.Plugin.GoogleCalendarSource.Link")));
+				10) { Logo = Resources.GoogleCalendarLogo };
+			sourceType.AddHelpTip(WebTopics.HelpAddGoogleTimeline,
+				translator.Translate("ManicTime.Plugin.MicrosoftCalendarSource.Help"),
+				() => translator.Translate("ManicTime.Plugin.GoogleCalendarSource.Link"));
+			sourceTypeRegistry.RegisterSourceType(sourceType);
+			sourceTypeRegistry.RegisterSetupStep(SourceTypeName, () => serviceLocator.GetInstance<AddGoogleCalendarTimelineViewModel>());
+			sourceTypeRegistry.RegisterSourceFetcher(SourceTypeName, objectBuilder.Build<GoogleCalendarActivityFetcher>());
 
 			// A second fetcher is registered under the same source name, alongside the one passed
 			// above.
 			GoogleCalendarDayViewLoader dayViewLoader = objectBuilder.Build<GoogleCalendarDayViewLoader>();
-			sourceTypeRegistry.RegisterActivityFetcher(SourceTypeName, dayViewLoader);
+			sourceTypeRegistry.RegisterTimelineDayViewActivityLoader(SourceTypeName, dayViewLoader);
 
 			// The service is built with this plugin's context and registered as a single shared
 			// instance for other components.

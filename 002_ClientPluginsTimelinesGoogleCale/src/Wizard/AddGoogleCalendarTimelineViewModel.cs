@@ -1,9 +1,9 @@
 using ClientPlugins.Timelines.GoogleCalendar;
-using Oblatix.ManicTime.Client.Main.Views;
-using Oblatix.ManicTime.Client.Views;
-using Oblatix.ManicTime.Common;
-using Oblatix.ManicTime.Common.Core;
-using Oblatix.ManicTime.Shared.Helpers;
+using Finkit.ManicTime.Client.Main.Views;
+using Finkit.ManicTime.Client.Views;
+using Finkit.ManicTime.Common;
+using Finkit.ManicTime.Common.Core;
+using Finkit.ManicTime.Shared.Helpers;
 using Google.Apis.Auth.OAuth2;
 using System;
 using System.Linq;
@@ -110,9 +110,9 @@ namespace ClientPlugins.Timelines.GoogleCalendar.Wizard
         {
             this._timelineFactory = timelineFactory;
             this._service = googleCalendarService;
-            PageTitle = Resources.AddGoogleTimelinePage_NewGoogleCalendarTimeline;
+            DisplayName = Resources.AddGoogleTimelinePage_NewGoogleCalendarTimeline;
             Title = Resources.AddGoogleTimelinePage_NewGoogleCalendarTimeline;
-            HelpLink = WebTopics.HelpAddGoogleTimeline;
+            HtmlHelpTopic = WebTopics.HelpAddGoogleTimeline;
             AuthorizeCommand = new DelegateCommand(OnAuthorize);
         }
 
@@ -124,7 +124,7 @@ namespace ClientPlugins.Timelines.GoogleCalendar.Wizard
             if (!isNewTimeline)
             {
                 Title = String.IsNullOrEmpty(State.Timeline.Title)
-                    ? Resources.ResourceManager.GetString(StringLookup.GetString(18361))
+                    ? Resources.ResourceManager.GetString(StringResources.GetString(18361))
                     : State.Timeline.Title;
                 await LoadCalendarList();
             }
@@ -202,7 +202,7 @@ namespace ClientPlugins.Timelines.GoogleCalendar.Wizard
                 // A new timeline cannot be created until sign-in produced a credential.
                 if (this._credentials == null) return false;
 
-                timeline = (GoogleCalendarTimeline)_timelineFactory.New("GoogleCalendar", StringLookup.GetString(18303));
+                timeline = (GoogleCalendarTimeline)_timelineFactory.CreateTimeline("GoogleCalendar", StringResources.GetString(18303));
                 timeline.Username = "";
                 timeline.TypeName = "GoogleCalendar";
                 timeline.CredentialKey = this.Guid;
@@ -213,7 +213,7 @@ namespace ClientPlugins.Timelines.GoogleCalendar.Wizard
             }
 
             timeline.Title = String.IsNullOrEmpty(Title) ? Resources.AddGoogleTimelinePage_NewGoogleCalendarTimeline : Title;
-            timeline.RefreshInterval = TimeSpan.FromMinutes(ResourceData.GetDouble(0));
+            timeline.UpdateInterval = TimeSpan.FromMinutes(EmbeddedData.GetDouble(0));
             // Throws if CalendarList is still null, which happens when it was never loaded.
             GoogleCalendarListItem[] calendarList = this.CalendarList.Where(c => c.Checked).ToArray();
 
