@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using Applications;
 using ClientPlugins.Timelines.ExchangeCalendar;
+using ClientPlugins.Timelines.GoogleCalendar;
 using CyveTor.Client.Shared.Windows.Win32;
 using CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking;
 using CyveTor.Client.Tracker.Win;
@@ -19,6 +20,9 @@ using Finkit.ManicTime.Plugins.Timelines;
 using Finkit.ManicTime.Shared.ObjectBuilding;
 using Finkit.ManicTime.Shared.Plugins;
 using Finkit.ManicTime.Shared.Plugins.ServiceProviders.Manager;
+using Google.Apis.Auth.OAuth2.Responses;
+using Google.Apis.Calendar.v3;
+using Google.Apis.Util.Store;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
 using Office365;
@@ -51,6 +55,7 @@ public static class ExampleHost
                 return 0;
             case "timeline" when args.Length >= 4:
                 ServiceContainer timelineHost = new ServiceContainer();
+                timelineHost.RegisterInstance(new PluginContext { LocalDataFolder = Directory.CreateTempSubdirectory().FullName });
                 StartPlugins(timelineHost, TextWriter.Null);
                 (Timeline timeline, IDisposable standIn) = OpenTimeline(timelineHost, args[1], options);
                 using (standIn)
@@ -64,7 +69,7 @@ public static class ExampleHost
     private static int Usage()
     {
         Console.Error.WriteLine("usage: plugins | document EXE-PATH TITLE [--autocad DRAWING] [--inventor DOCUMENT] [--automation TREE] [--titles RULES-FOLDER]");
-        Console.Error.WriteLine("       timeline TYPE FROM TO [--events FILE] [--token STORED-TOKEN] [--accept SERVICE-TOKEN]");
+        Console.Error.WriteLine("       timeline TYPE FROM TO [--events FILE] [--token STORED-TOKEN] [--accept SERVICE-TOKEN] [--account FILE --calendars ID,...]");
         return 2;
     }
 
@@ -198,12 +203,22 @@ public static class ExampleHost
     /// <summary>
     /// Creates a timeline of that type through its registered factory and starts the stand-ins that it
     /// reads: for the Exchange calendar, the calendar service on 127.0.0.1 (its events --events, the token
-    /// that it accepts --accept) and the credentials stored on the timeline (--token, valid for an hour).
+    /// that it accepts --accept) and the credentials stored on the timeline (--token, valid for an hour); for the
+    /// Google calendar, the account's calendars and events (--account), the timeline's calendars (--calendars)
+    /// and its credential in the plug-in's data folder (valid for an hour).
     /// </summary>
     public static (Timeline, IDisposable) OpenTimeline(ServiceContainer host, string typeName, Dictionary<string, string> options)
     {
         TimelineRegistry timelines = host.GetInstance<TimelineRegistry>();
         Timeline timeline = timelines.CreateTimeline(timelines.Registered.Select(r => r.TypeName).FirstOrDefault(t => t.EndsWith("/" + typeName)) ?? typeName);
+        if (timeline is GoogleCalendarTimeline google)
+        {
+            CalendarService.AccountFile = options["account"];
+            google.CredentialKey = "example";
+            google.SetCalendarIds(options["calendars"].Split(','));
+            new FileDataStore(host.GetInstance<PluginContext>().LocalDataFolder, true)
+                .StoreAsync(google.CredentialKey, new TokenResponse { AccessToken = "stored-token", ExpiresInSeconds = 3600, IssuedUtc = DateTime.UtcNow }).Wait();
+        }
         if (timeline is not ExchangeCalendarTimeline exchange)
             return (timeline, null);
         exchange.AccessToken = options.GetValueOrDefault("token", "stored-token");
