@@ -26,6 +26,8 @@ namespace Finkit.ManicTime.Shared.AppSettings
         /// <summary>The time zone of the user's home location: unset here, so the machine's own. The callers leave both options empty.</summary>
         public TimeZoneInfo GetHomeLocation(object unset, bool unsetFlag) => TimeZoneInfo.Local;
 
+        public TimelineUtilities TimelineUtilities { get; } = new TimelineUtilities();
+
         public IDisposable Subscribe(IObserver<IGlobalAppSettingsSnapshot> observer) => new NoChanges();
 
         private sealed class NoChanges : IDisposable
@@ -34,6 +36,14 @@ namespace Finkit.ManicTime.Shared.AppSettings
             {
             }
         }
+    }
+
+    /// <summary>Converts between the timeline's day numbers and the local times that they start at.</summary>
+    public class TimelineUtilities
+    {
+        public DateTime ConvertFromLocalDate(int localDate) => DateOnly.FromDayNumber(localDate).ToDateTime(TimeOnly.MinValue, DateTimeKind.Local);
+
+        public int GetDate(DateTime time) => DateOnly.FromDateTime(time).DayNumber;
     }
 }
 

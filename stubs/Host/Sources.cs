@@ -33,6 +33,9 @@ namespace Finkit.ManicTime.Plugins
 
         public int Order { get; }
 
+        /// <summary>The image shown beside the source's title, as the plug-in gives it.</summary>
+        public object Logo { get; set; }
+
         public string HelpTopic { get; private set; }
 
         public string HelpTitle { get; private set; }
@@ -63,5 +66,6 @@ namespace Finkit.ManicTime.Common
         public const string HelpAddExchangeTimeline = nameof(HelpAddExchangeTimeline);
 
         public const string HelpAddOutlookTimeline = nameof(HelpAddOutlookTimeline);
+        public const string HelpAddGoogleTimeline = nameof(HelpAddGoogleTimeline);
     }
 }

@@ -44,7 +44,9 @@ namespace Finkit.ManicTime.Plugins.Timelines
 
         public TimelineType TimelineType { get; }
 
-        public string TypeName { get; }
+        public string TypeName { get; set; }
+
+        public string Id { get; set; }
 
         public string Title { get; set; }
 
@@ -79,7 +81,20 @@ namespace Finkit.ManicTime.Client.Views
 {
     public interface ITimelineFactory
     {
-        Timeline CreateTimeline(string typeName, string title);
+        Timeline CreateTimeline(string typeName, string title = null);
+    }
+}
+
+namespace Finkit.ManicTime.Plugins.Queries
+{
+    /// <summary>The start of a day (a day number) on the timeline, as a local time.</summary>
+    public class TimelinePosition
+    {
+        private readonly DateTime time;
+
+        public TimelinePosition(int date, Shared.AppSettings.GlobalAppSettings settings) => time = settings.TimelineUtilities.ConvertFromLocalDate(date);
+
+        public static implicit operator DateTime(TimelinePosition position) => position.time;
     }
 }
 

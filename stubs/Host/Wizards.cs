@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Threading.Tasks;
 using Finkit.ManicTime.Plugins.Timelines;
+using Finkit.ManicTime.Shared.Logging;
 
 namespace Finkit.ManicTime.Client.Views
 {
@@ -30,6 +31,11 @@ namespace Finkit.ManicTime.Client.Views
         /// <summary>The image that the user picked for the timeline, or null.</summary>
         public string ImagePath { get; set; }
 
+        public bool IsBusy { get; set; }
+
+        /// <summary>Whether the wizard may finish on this page.</summary>
+        public bool Finished { get; set; }
+
         public abstract bool IsLastPage { get; }
 
         public virtual void OnViewLoaded(bool isReloaded)
@@ -40,10 +46,31 @@ namespace Finkit.ManicTime.Client.Views
 
         public abstract WizardModel<TState> GetNextPage();
 
+        /// <summary>Called when the person cancels the wizard.</summary>
+        protected virtual void OnCancel()
+        {
+        }
+
+        /// <summary>Asks the wizard's window to close; there is no window here.</summary>
+        protected void SendCancelMessage(MessageButtons buttons)
+        {
+        }
+
         /// <summary>Tells the view that every property may have changed.</summary>
         public void Refresh() => OnPropertyChanged(string.Empty);
 
         protected void OnPropertyChanged(string propertyName) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+    }
+
+    public enum MessageButtons
+    {
+        Cancel
+    }
+
+    /// <summary>Shows an error to the person; here it goes to the log.</summary>
+    public static class ErrorPresenter
+    {
+        public static void Show(Exception exception) => Log.Error(exception);
     }
 }
 
