@@ -117,6 +117,21 @@ public class GoogleCalendarTests
     }
 
     [Fact]
+    public void SetupShowsTheErrorWhenTheCalendarListCannotBeRead()
+    {
+        using Opened opened = new Opened();
+        opened.Timeline.Title = "Mine";
+        opened.Timeline.CredentialKey = "not stored";
+        AddGoogleCalendarTimelineViewModel setup = (AddGoogleCalendarTimelineViewModel)opened.Get<Func<WizardModel<TimelineEditorWizardState>>>()();
+        setup.State = new TimelineEditorWizardState { Timeline = opened.Timeline };
+
+        setup.OnViewLoaded(false);
+
+        Assert.True(SpinWait.SpinUntil(() => setup.Error != null, TimeSpan.FromSeconds(5)));
+        Assert.False(setup.CalendarListVisible);
+    }
+
+    [Fact]
     public void ImporterKeepsAnAllDayEventOnlyWhenItCoversTheRangeThenFillsItInactive()
     {
         using Opened opened = new Opened();

@@ -126,7 +126,14 @@ namespace ClientPlugins.Timelines.GoogleCalendar.Wizard
                 Title = String.IsNullOrEmpty(State.Timeline.Title)
                     ? Resources.ResourceManager.GetString(StringResources.GetString(18361))
                     : State.Timeline.Title;
-                await LoadCalendarList();
+                try
+                {
+                    await LoadCalendarList();
+                }
+                catch (Exception exception)
+                {
+                    this.Error = exception;
+                }
             }
 
             // Sign-in is offered only when creating; an edited timeline keeps its credential.
@@ -202,9 +209,9 @@ namespace ClientPlugins.Timelines.GoogleCalendar.Wizard
                 // A new timeline cannot be created until sign-in produced a credential.
                 if (this._credentials == null) return false;
 
-                timeline = (GoogleCalendarTimeline)_timelineFactory.CreateTimeline("GoogleCalendar", StringResources.GetString(18303));
+                timeline = (GoogleCalendarTimeline)_timelineFactory.CreateTimeline(GoogleCalendarLoaderPlugin.TimelineTypeName, StringResources.GetString(18303));
                 timeline.Username = "";
-                timeline.TypeName = "GoogleCalendar";
+                timeline.TypeName = GoogleCalendarLoaderPlugin.TimelineTypeName;
                 timeline.CredentialKey = this.Guid;
             }
             else
