@@ -65,18 +65,29 @@ public class CustomTitleTests : IDisposable
         Assert.Equal("d.txt", Ask("editor", "d.txt - Text Editor", 1).DocumentPath);
     }
 
+    private DocumentInfo AskUntilFound(string name, string title, int window)
+    {
+        DocumentInfo document = null;
+        for (Stopwatch waited = Stopwatch.StartNew(); document == null && waited.Elapsed < TimeSpan.FromSeconds(10); Thread.Sleep(50))
+            document = Ask(name, title, window);
+        return document;
+    }
+
     [Fact]
-    public void RulesAreReadAgainWhenTheCommonFileChanges()
+    public void RulesAreReadAgainWhenARulesFileChangesOrIsSavedByRenaming()
     {
         WriteRules(common, "titlerules.txt", "editor\t^(.*) - Text Editor$\t$1");
         Assert.Null(Ask("viewer", "report.pdf - Viewer", 1));
 
         WriteRules(common, "titlerules.txt", "viewer\t^(.*) - Viewer$\t$1");
-
-        DocumentInfo document = null;
-        for (Stopwatch waited = Stopwatch.StartNew(); document == null && waited.Elapsed < TimeSpan.FromSeconds(10); Thread.Sleep(50))
-            document = Ask("viewer", "report.pdf - Viewer", 1);
-        Assert.Equal("report.pdf", document?.DocumentPath);
+        Assert.Equal("report.pdf", AskUntilFound("viewer", "report.pdf - Viewer", 1)?.DocumentPath);
         Assert.Null(Ask("editor", "notes.txt - Text Editor", 2));
+
+        WriteRules(local, "titlerules-local.txt", "editor\t^(.*) - Text Editor$\t$1");
+        Assert.Equal("notes.txt", AskUntilFound("editor", "notes.txt - Text Editor", 3)?.DocumentPath);
+
+        WriteRules(common, "titlerules.tmp", "sheets\t^(.*) - Sheets$\t$1");
+        File.Move(Path.Combine(common, "titlerules.tmp"), Path.Combine(common, "titlerules.txt"), true);
+        Assert.Equal("budget.xlsx", AskUntilFound("sheets", "budget.xlsx - Sheets", 4)?.DocumentPath);
     }
 }

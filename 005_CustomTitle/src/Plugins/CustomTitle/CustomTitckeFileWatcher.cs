@@ -135,7 +135,10 @@ namespace Plugins.CustomTitle
             bool directoryRenamedInto = string.Compare(e.FullPath, directoryPath, System.StringComparison.OrdinalIgnoreCase) == 0
                 && System.IO.File.Exists(System.IO.Path.Combine(e.FullPath, fileName));
 
-            bool fileRenamed = string.Compare(e.OldFullPath, filePath, System.StringComparison.OrdinalIgnoreCase) == 0;
+            // The file is renamed away, or another file is renamed onto it, as editors do when they
+            // save through a temporary file.
+            bool fileRenamed = string.Compare(e.OldFullPath, filePath, System.StringComparison.OrdinalIgnoreCase) == 0
+                || string.Compare(e.FullPath, filePath, System.StringComparison.OrdinalIgnoreCase) == 0;
 
             if (directoryRenamedAway || directoryRenamedInto || fileRenamed){
                 OnChanged();

@@ -21,6 +21,7 @@ namespace Plugins.CustomTitle
 		private readonly RecentFileCache recentFileCache;
 
 		private CustomTitleFileWatcher ruleFilesWatcher;
+		private CustomTitleFileWatcher localRuleFileWatcher;
 
 		public CustomTitleRetreiver(string commonRulesDir, string localRulesDir, JumpListRecentFileRetriever jumpListRecentFileRetriever)
 		{
@@ -232,6 +233,10 @@ namespace Plugins.CustomTitle
 				this.ruleFilesWatcher = new CustomTitleFileWatcher(this.CommonRulesFilePath);
 				this.ruleFilesWatcher.Changed += this.FileChanged;
 				this.ruleFilesWatcher.Start();
+
+				this.localRuleFileWatcher = new CustomTitleFileWatcher(this.LocalRulesFilePath);
+				this.localRuleFileWatcher.Changed += this.FileChanged;
+				this.localRuleFileWatcher.Start();
 			}
 			catch (System.Exception ex)
 			{
@@ -257,6 +262,13 @@ namespace Plugins.CustomTitle
 				this.ruleFilesWatcher.Changed -= this.FileChanged;
 				this.ruleFilesWatcher = null;
 			}
+
+			if (this.localRuleFileWatcher is not null)
+			{
+				this.localRuleFileWatcher.Stop();
+				this.localRuleFileWatcher.Changed -= this.FileChanged;
+				this.localRuleFileWatcher = null;
+			}
 		}
 
 		private static TitleRule[] GetRules(string filePath)
@@ -268,7 +280,7 @@ namespace Plugins.CustomTitle
 				if (File.Exists(filePath))
 					content = File.ReadAllText(filePath, Encoding.Default);
 
-				string[] lines = content.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+				string[] lines = content.Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
 				return lines.Where(HasFields).Select(ParseRule).ToArray();
 			}
 			catch (Exception ex)

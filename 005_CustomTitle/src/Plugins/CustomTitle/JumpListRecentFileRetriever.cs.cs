@@ -103,6 +103,8 @@ namespace Plugins.CustomTitle
 			// Only the given jump list is reread here; a full scan of all jump list files happens
 			// only if it yields no match.
 			TryRefresh(automaticDestinationWithTimestamp);
+			// The refresh stores a reloaded list under the same path; search that one.
+			automaticDestinationWithTimestamp = automaticDestinations.GetValueOrDefault(automaticDestinationWithTimestamp.AutomaticDestination.SourceFile, automaticDestinationWithTimestamp);
 			(string title, string appId, DateTimeOffset? fileModificationTime) valueTuple = GetCurrentWindowTitleAndAppId(wantedAppId, automaticDestinationWithTimestamp);
 			if (valueTuple.title != null)
 			{
@@ -290,9 +292,8 @@ namespace Plugins.CustomTitle
 		{
 			if (jumpListItem.LastAccessTime > DateTime.Now.Subtract(maxTimeFromLastAccess))
 			{
-				// Compares the whole path with each excluded value, so only an exact full path is
-				// excluded, not a path that merely ends with it.
-				return !unwantedFileSuffixes.Contains(jumpListItem.FilePath);
+				// A path that ends with any of the excluded suffixes is excluded.
+				return !unwantedFileSuffixes.Any(suffix => jumpListItem.FilePath.EndsWith(suffix, StringComparison.OrdinalIgnoreCase));
 			}
 			return false;
 		}
