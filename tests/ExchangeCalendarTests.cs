@@ -79,13 +79,13 @@ public class ExchangeCalendarTests
     }
 
     [Fact]
-    public void DayViewLeavesOutEventsThatReachPastTheRange()
+    public void DayViewShowsEventsThatBeginBeforeTheRangeOrReachPastIt()
     {
         using Opened opened = new Opened();
 
-        DayViewLoadResult result = ExampleHost.LoadDayView(opened.Get<IDayViewLoader>(), opened.Timeline, June3.AddHours(8), June3.AddHours(12));
+        DayViewLoadResult result = ExampleHost.LoadDayView(opened.Get<IDayViewLoader>(), opened.Timeline, June3.AddHours(9).AddMinutes(10), June3.AddHours(12));
 
-        Assert.Equal(new[] { "Stand-up" }, Subjects(result.Activities));
+        Assert.Equal(new[] { "Team offsite", "Stand-up" }, Subjects(result.Activities));
     }
 
     [Fact]
@@ -105,5 +105,7 @@ public class ExchangeCalendarTests
         AggregateException refused = Assert.Throws<AggregateException>(() => ExampleHost.Search(opened.Get<IActivityFetcher>(), opened.Timeline, June3, June4).ToArray());
 
         Assert.StartsWith("Error: Unauthorized", refused.InnerException.Message);
+        Exception dayView = Assert.ThrowsAny<Exception>(() => ExampleHost.LoadDayView(opened.Get<IDayViewLoader>(), opened.Timeline, June3, June4));
+        Assert.StartsWith("Error: Unauthorized", dayView.GetBaseException().Message);
     }
 }

@@ -45,27 +45,39 @@ namespace ClientPlugins.Timelines.ExchangeCalendar
             {
                 var timelines = timelinesWithTimestamps.Select(a => a.Key).ToArray();
                 // The work runs on a thread-pool task, so onLoadComplete is called off the calling
-                // thread. If GetCalendarItems throws, the task faults and onLoadComplete is never called.
+                // thread. If GetCalendarItems throws, onLoadComplete gets the exception.
                 var process = () =>
                 {
                     // Events are fetched once per timeline, with the credentials stored on that
                     // timeline.
-                    var result = timelines.Select(timeline =>
+                    Dictionary<Timeline, DayViewLoadResult> result;
+                    try
                     {
-                        credentials.SetGlobalCredentialsFromTimelineOptions((ExchangeCalendarTimeline)timeline);
-                        var activities = office365CalenderService?.GetCalendarItems(fromLocalTime, toLocalTime, (ExchangeCalendarTimeline)timeline).Result?
-                            .Select(o => new ExchangeCalendarActivity(
-                                timelineEntityFactory.Create<Group>(timeline),
-                                timelineEntityFactory.Create<Activity>(timeline),
-                                o))
-                            .Where(o => o.StartTime >= fromLocalTime && o.EndTime <= toLocalTime)
-                            .OrderBy(a => a.StartTime).ToArray();
-                        // When the service or its event list is null, the timeline still gets a
-                        // dictionary key, with a null result.
-                        if (activities is null)
-                            return (timeline, null);
-                        return (timeline, new DayViewLoadResult(activities, new Folder[]{}));
-                    }).ToDictionary(a => a.timeline, a => a.Item2);
+                        result = timelines.Select(timeline =>
+                        {
+                            credentials.SetGlobalCredentialsFromTimelineOptions((ExchangeCalendarTimeline)timeline);
+                            var activities = office365CalenderService?.GetCalendarItems(fromLocalTime, toLocalTime, (ExchangeCalendarTimeline)timeline).Result?
+                                .Select(o => new ExchangeCalendarActivity(
+                                    timelineEntityFactory.Create<Group>(timeline),
+                                    timelineEntityFactory.Create<Activity>(timeline),
+                                    o))
+                                .Where(o => o.StartTime < toLocalTime && o.EndTime > fromLocalTime)
+                                .OrderBy(a => a.StartTime).ToArray();
+                            // When the service or its event list is null, the timeline still gets a
+                            // dictionary key, with a null result.
+                            if (activities is null)
+                                return (timeline, null);
+                            return (timeline, new DayViewLoadResult(activities, new Folder[]{}));
+                        }).ToDictionary(a => a.timeline, a => a.Item2);
+                    }
+                    catch (Exception exception)
+                    {
+                        if (onLoadComplete != null)
+                        {
+                            onLoadComplete(null, exception);
+                        }
+                        return;
+                    }
 
                     // The result is passed with a null exception, which means success.
                     if (onLoadComplete != null)

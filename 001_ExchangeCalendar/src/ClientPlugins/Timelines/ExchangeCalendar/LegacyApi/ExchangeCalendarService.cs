@@ -17,7 +17,7 @@ namespace ClientPlugins.Timelines.ExchangeCalendar.LegacyApi
       BasicHttpBinding basicHttpBinding = new BasicHttpBinding();
       basicHttpBinding.Security.Mode = BasicHttpSecurityMode.Transport;
       basicHttpBinding.Security.Transport.ClientCredentialType = HttpClientCredentialType.Basic;
-      ExchangeServicePortTypeClient portTypeClient = new ExchangeServicePortTypeClient((Binding) basicHttpBinding, new EndpointAddress(new Uri(StringResources.GetString(12088))));
+      using ExchangeServicePortTypeClient portTypeClient = new ExchangeServicePortTypeClient((Binding) basicHttpBinding, new EndpointAddress(new Uri(StringResources.GetString(12088))));
       portTypeClient.ClientCredentials.UserName.UserName = username;
       portTypeClient.ClientCredentials.UserName.Password = password;
       CalendarViewType request = new CalendarViewType();
