@@ -15,8 +15,8 @@ public static class OutlookCalendarImporter
 {
     /// <summary>
     /// Collects appointments overlapping [from, to] from each given calendar and clips them to that
-    /// range. All-day items are counted only if they start on or before the shifted start day, and
-    /// then they span the whole range.
+    /// range. All-day items are counted only if they start on or before the shifted start day and
+    /// end after its start, and then they span the whole range.
     /// </summary>
     public static Activity[] GetEvents(List<OutlookCalendar> outlookCalendars, bool useCategories, Func<Group> getNewGroup, Func<Activity> getNewActivity, DateTime from, DateTime to, TimeSpan dayStartShift)
     {
@@ -109,7 +109,7 @@ public static class OutlookCalendarImporter
                     DateTime eventEnd = item.End;
                     bool allDayEvent = item.AllDayEvent;
                     if((!allDayEvent && eventStart < to && eventEnd > from && eventStart < eventEnd) ||
-                       (allDayEvent && eventStart.Date <= from.Subtract(dayStartShift)))
+                       (allDayEvent && eventStart.Date <= from.Subtract(dayStartShift) && eventEnd > from.Subtract(dayStartShift)))
                     {
                         string eventSubject = item.Subject;
                         string location = item.Location;
@@ -165,6 +165,7 @@ public static class OutlookCalendarImporter
                     Marshal.ReleaseComObject(item);
                     item = Invoke(restrictedItems, ResourceStrings.GetString(9160), BindingFlags.InvokeMethod);
                 }
+                Marshal.ReleaseComObject(restrictedItems);
                 Marshal.ReleaseComObject(calendarItemCollection);
                 Marshal.ReleaseComObject(calendarFolder);
             }
@@ -230,7 +231,8 @@ public static class OutlookCalendarImporter
                     outlookCalendars.Add(new OutlookCalendarFolder()
                     {
                         Name = path,
-                        Id = storeId,
+                        Id = f.EntryID,
+                        StoreId = storeId,
                     });
                 }
                 dynamic subFolder = f.Folders;
