@@ -14,11 +14,10 @@ namespace Plugins.Socket
             var browserMessage = DocumentCacheById.GetValueOrDefault(processId);
             if (browserMessage == null)
             {
-                var cache = DocumentCacheByProcessName;
                 var pName = _mapProcessNames.GetValueOrDefault(processName.ToLowerInvariant())?.ToLower();
                 if (pName == null)
                     pName = processName.ToLowerInvariant();
-                browserMessage = cache[pName];
+                browserMessage = DocumentCacheByProcessName[pName];
             }
             return browserMessage;
         }

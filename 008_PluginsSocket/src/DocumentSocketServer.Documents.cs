@@ -6,7 +6,7 @@ namespace Plugins.Socket
     {
         public static DocumentInfo? GetDocument(string processName, int? processId)
         {
-            BrowserMessage? doc = DocumentSocketServer.DocByProcess(
+            BrowserMessage? doc = DocByProcess(
                 processName,
                 processId
             );

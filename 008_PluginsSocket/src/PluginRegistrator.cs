@@ -50,7 +50,7 @@ namespace Plugins.Socket
         }
     }
 
-    [PluginAttribute]
+    [Plugin]
     public class PluginRegistrator
     {
         public PluginRegistrator(IServiceRegistry serviceRegistry)

@@ -12,31 +12,29 @@ namespace Plugins.Socket
             {
                 if (Uri.IsWellFormedUriString(id, UriKind.Absolute))
                 {
-                    var uri = new Uri(id);
-                    return uri?.ToString();
+                    return new Uri(id).ToString();
                 }
                 return null;
             }
             return id;
         }
 
-        private static string? MapDocumentName(string? pName, string type)
+        private static string? MapDocumentName(string? document, string type)
         {
             if (type == Strings.GetString(16134))
             {
-                if (Uri.IsWellFormedUriString(pName, UriKind.Absolute))
+                if (Uri.IsWellFormedUriString(document, UriKind.Absolute))
                 {
-                    var uri = new Uri(pName);
-                    return uri?.LocalPath;
+                    return new Uri(document).LocalPath;
                 }
 
                 return null;
             }
             if (type == Strings.GetString(16147))
             {
-                return Path.GetFileName(pName);
+                return Path.GetFileName(document);
             }
-            return pName;
+            return document;
         }
     }
 }

@@ -6,20 +6,20 @@ namespace Plugins.Socket
     {
         private static DocumentInfo? ConvertToDocument(BrowserMessage doc)
         {
-            string? pt = doc.DocumentType;
-            if (pt is null)
+            string? documentType = doc.DocumentType;
+            if (documentType is null)
                 return ConvertToFolderDoc(doc);
 
-            string? title = doc.DocumentName ?? MapDocumentName(doc.Document, pt);
+            string? title = doc.DocumentName ?? MapDocumentName(doc.Document, documentType);
             if (title is null)
                 return null;
 
-            string? id = doc.Url ?? MapID(title, pt);
+            string? id = doc.Url ?? MapID(title, documentType);
 
             var result = new DocumentInfo();
             result.DocumentPath = id;
             result.DocumentName = title;
-            result.DocumentType = pt;
+            result.DocumentType = documentType;
             result.DocumentGroupName = doc.DocumentGroup;
 
             return result;
