@@ -96,7 +96,7 @@ namespace Plugins.CustomTitle
 
 					bool MatchesApplication(TitleRule rule)
 					{
-						return application.ProcessName.Equals(rule.TitleKey, StringComparison.OrdinalIgnoreCase);
+						return application.ProcessName.Equals(rule.Application, StringComparison.OrdinalIgnoreCase);
 					}
 
 					foreach (TitleRule rule in this.CachedRules.Where(MatchesApplication))
@@ -105,16 +105,16 @@ namespace Plugins.CustomTitle
 						string documentName = "";
 
 						// --- Match the FILE
-						if (rule.Prefix is not null)
+						if (rule.Replacement is not null)
 						{
-							if (!this.TryReplace(application.Title, rule.ProcessName, rule.Prefix, out string result))
+							if (!this.TryReplace(application.Title, rule.FilePattern, rule.Replacement, out string result))
 								continue;
 
 							fileName = result;
 						}
 						else
 						{
-							Match match = Regex.Match(application.Title, rule.ProcessName);
+							Match match = Regex.Match(application.Title, rule.FilePattern);
 							if (match.Success && match.Groups.Count >= 2)
 							{
 								// Take the first capture group that is non-empty after trimming.
@@ -130,18 +130,18 @@ namespace Plugins.CustomTitle
 						}
 
 						// --- Match the TITLE
-						if (rule.Suffix is not null)
+						if (rule.TitlePattern is not null)
 						{
 							if (rule.Separator is not null)
 							{
-								if (!this.TryReplace(application.Title, rule.Suffix, rule.Separator, out string result))
+								if (!this.TryReplace(application.Title, rule.TitlePattern, rule.Separator, out string result))
 									continue;
 
 								documentName = result;
 							}
 							else
 							{
-								Match match = Regex.Match(application.Title, rule.Suffix);
+								Match match = Regex.Match(application.Title, rule.TitlePattern);
 								if (match.Success && match.Groups.Count >= 2)
 								{
 									for (var i = 1; i < match.Groups.Count; i++)
@@ -305,10 +305,10 @@ namespace Plugins.CustomTitle
 			// empty.
 			string[] fields = line.Split('\t', StringSplitOptions.None);
 			TitleRule rule = new TitleRule();
-			rule.TitleKey = fields[0].Trim();
-			rule.ProcessName = fields[1].Trim();
-			rule.Prefix = GetFieldAt(fields, 2);
-			rule.Suffix = GetFieldAt(fields, 3);
+			rule.Application = fields[0].Trim();
+			rule.FilePattern = fields[1].Trim();
+			rule.Replacement = GetFieldAt(fields, 2);
+			rule.TitlePattern = GetFieldAt(fields, 3);
 			rule.Separator = GetFieldAt(fields, 4);
 			return rule;
 		}
@@ -330,10 +330,10 @@ namespace Plugins.CustomTitle
 
 		internal class TitleRule
 		{
-			public string TitleKey { get; set; }
-			public string ProcessName { get; set; }
-			public string Prefix { get; set; }
-			public string Suffix { get; set; }
+			public string Application { get; set; }
+			public string FilePattern { get; set; }
+			public string Replacement { get; set; }
+			public string TitlePattern { get; set; }
 			public string Separator { get; set; }
 		}
 	}

@@ -56,7 +56,7 @@ public class PluginRegistrator : IDisposable
 
             // An old file holding only the default text carries no user rules, so it is removed
             // instead of copied.
-            if (File.ReadAllText(oldFile) == Resource.LocalizedText)
+            if (File.ReadAllText(oldFile) == Resource.DefaultRules)
             {
                 File.Delete(oldFile);
                 return;
@@ -66,7 +66,7 @@ public class PluginRegistrator : IDisposable
             {
                 // An existing new file with edited rules wins; only the default text may be
                 // overwritten by the old rules.
-                if (File.ReadAllText(newFile) != Resource.LocalizedText)
+                if (File.ReadAllText(newFile) != Resource.DefaultRules)
                     return;
 
                 File.Delete(newFile);
@@ -91,7 +91,7 @@ public class PluginRegistrator : IDisposable
                 return;
 
             EnsureDirectoryExists(rulesFile);
-            File.WriteAllText(rulesFile, Resource.LocalizedText);
+            File.WriteAllText(rulesFile, Resource.DefaultRules);
             Log.Info(StringResources.Lookup(18788), rulesFile);
         }
         catch (Exception exc)

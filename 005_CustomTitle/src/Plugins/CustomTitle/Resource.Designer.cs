@@ -39,5 +39,5 @@ internal class Resource
         set => _resourceCulture = value;
     }
 
-    internal static string LocalizedText => ResourceManager.GetString("untitled", _resourceCulture);
+    internal static string DefaultRules => ResourceManager.GetString("DefaultRules", _resourceCulture);
 }

@@ -30,7 +30,7 @@ namespace Plugins.CustomTitle
 		/// Maps a key to a jump list file path, so a later lookup can go straight to one automatic
 		/// destination instead of scanning all of them.
 		/// </summary>
-		private readonly LruCache<int, string> lastTitlesCache = new LruCache<int, string>(DataTables.GetInt(11), TimeSpan.FromMinutes(DataTables.GetDouble(1)), null, null, null, false);
+		private readonly LruCache<int, string> lastJumpListByProcess = new LruCache<int, string>(DataTables.GetInt(11), TimeSpan.FromMinutes(DataTables.GetDouble(1)), null, null, null, false);
 
 		private readonly object enableSynch = new object();
 		private bool enableLocked;
@@ -70,49 +70,49 @@ namespace Plugins.CustomTitle
 
 			AutomaticDestinationWithTimestamp cachedAutomaticDestination = GetCachedAutomaticDestination(processId);
 			var (jumpListPath, entryPath, _) = cachedAutomaticDestination != null
-				? GetCurrentWindowTitleAndAppId(cachedAutomaticDestination, fileName)
-				: GetCurrentWindowTitleAndAppId(fileName);
+				? FindLatestEntry(cachedAutomaticDestination, fileName)
+				: FindLatestEntry(fileName);
 			if (jumpListPath == null)
 			{
 				return (null, false);
 			}
 
-			lastTitlesCache[processId] = jumpListPath;
+			lastJumpListByProcess[processId] = jumpListPath;
 			return (entryPath, true);
 		}
 
 		/// <summary>
-		/// Find the most recently used jump list entry for the wanted application id in all known jump lists
+		/// Find the most recently used jump list entry for the wanted file name in all known jump lists
 		/// </summary>
-		/// <param name="wantedAppId">The wanted application id</param>
+		/// <param name="wantedFileName">The wanted file name</param>
 		/// <returns>The jump list path, the entry path and the entry modification time</returns>
-		private (string, string, DateTimeOffset?) GetCurrentWindowTitleAndAppId(string wantedAppId)
+		private (string, string, DateTimeOffset?) FindLatestEntry(string wantedFileName)
 		{
 			TryRefresh(null);
-			return GetCurrentWindowTitleAndAppId(wantedAppId, automaticDestinations.Values.ToArray());
+			return FindLatestEntry(wantedFileName, automaticDestinations.Values.ToArray());
 		}
 
 		/// <summary>
-		/// Find the most recently used jump list entry for the wanted application id, looking first in the specified automatic destination
+		/// Find the most recently used jump list entry for the wanted file name, looking first in the specified automatic destination
 		/// </summary>
 		/// <param name="automaticDestinationWithTimestamp">An automatic destination, possibly already modified</param>
-		/// <param name="wantedAppId">The wanted application id</param>
+		/// <param name="wantedFileName">The wanted file name</param>
 		/// <returns>The jump list path, the entry path and the entry modification time</returns>
-		private (string, string, DateTimeOffset?) GetCurrentWindowTitleAndAppId(AutomaticDestinationWithTimestamp automaticDestinationWithTimestamp, string wantedAppId)
+		private (string, string, DateTimeOffset?) FindLatestEntry(AutomaticDestinationWithTimestamp automaticDestinationWithTimestamp, string wantedFileName)
 		{
 			// Only the given jump list is reread here; a full scan of all jump list files happens
 			// only if it yields no match.
 			TryRefresh(automaticDestinationWithTimestamp);
 			// The refresh stores a reloaded list under the same path; search that one.
 			automaticDestinationWithTimestamp = automaticDestinations.GetValueOrDefault(automaticDestinationWithTimestamp.AutomaticDestination.SourceFile, automaticDestinationWithTimestamp);
-			(string title, string appId, DateTimeOffset? fileModificationTime) valueTuple = GetCurrentWindowTitleAndAppId(wantedAppId, automaticDestinationWithTimestamp);
-			if (valueTuple.title != null)
+			(string jumpListPath, string entryPath, DateTimeOffset? fileModificationTime) latestEntry = FindLatestEntry(wantedFileName, automaticDestinationWithTimestamp);
+			if (latestEntry.jumpListPath != null)
 			{
-				return valueTuple;
+				return latestEntry;
 			}
 
 			// Otherwise, try again after refreshing (because perhaps a new jump list hasn't been registered yet):
-			return GetCurrentWindowTitleAndAppId(wantedAppId);
+			return FindLatestEntry(wantedFileName);
 		}
 
 		/// <summary>
@@ -122,7 +122,7 @@ namespace Plugins.CustomTitle
 		/// <returns>The automatic destination, or null when not known</returns>
 		private AutomaticDestinationWithTimestamp GetCachedAutomaticDestination(int key)
 		{
-			string filePath = lastTitlesCache.GetValueOrDefault(key);
+			string filePath = lastJumpListByProcess.GetValueOrDefault(key);
 			if (filePath == null)
 			{
 				return null;
@@ -132,23 +132,23 @@ namespace Plugins.CustomTitle
 		}
 
 		/// <summary>
-		/// Get the last used entry from the specified automatic destinations, using the specified application id
+		/// Get the last used entry from the specified automatic destinations, for the specified file name
 		/// </summary>
-		/// <param name="wantedAppId">The wanted application id</param>
-		/// <param name="appIdAutomaticDestinations">The automatic destinations to search</param>
+		/// <param name="wantedFileName">The wanted file name</param>
+		/// <param name="automaticDestinationsToSearch">The automatic destinations to search</param>
 		/// <returns>The jump list path, the entry path and the entry modification time</returns>
-		private (string, string, DateTimeOffset?) GetCurrentWindowTitleAndAppId(string wantedAppId, params AutomaticDestinationWithTimestamp[] appIdAutomaticDestinations)
+		private (string, string, DateTimeOffset?) FindLatestEntry(string wantedFileName, params AutomaticDestinationWithTimestamp[] automaticDestinationsToSearch)
 		{
 			// Every entry of every given jump list whose path contains the wanted name in any
 			// casing is a candidate; the exact name check follows after sorting.
-			var destListsWithAppIds = appIdAutomaticDestinations
+			var matchingEntries = automaticDestinationsToSearch
 				.SelectMany(x => x.AutomaticDestination.DestListEntries
 					.Select(entry => new
 					{
 						entry,
 						jumpListPath = Path.GetFullPath(x.AutomaticDestination.SourceFile)
 					}))
-				.Where(x => x.entry.Path.Contains(wantedAppId, StringComparison.OrdinalIgnoreCase))
+				.Where(x => x.entry.Path.Contains(wantedFileName, StringComparison.OrdinalIgnoreCase))
 				.Select(
 					x =>
 					{
@@ -158,10 +158,10 @@ namespace Plugins.CustomTitle
 						{
 							return new
 							{
-								appId = x.entry.Path,
+								entryPath = x.entry.Path,
 								fileName = Path.GetFileName(x.entry.Path),
 								fileModificationTime = x.entry.LastModified,
-								title = x.jumpListPath
+								x.jumpListPath
 							};
 						}
 						catch (Exception)
@@ -173,12 +173,12 @@ namespace Plugins.CustomTitle
 				.OrderByDescending(x => x.fileModificationTime)
 				.ToArray();
 
-			var result = destListsWithAppIds
-				.FirstOrDefault(x => IsSameFilePath(x.fileName, wantedAppId));
+			var result = matchingEntries
+				.FirstOrDefault(x => IsSameFileName(x.fileName, wantedFileName));
 
 			// All three values are null when nothing matches, and callers test the first one for
 			// that.
-			return (result?.title, result?.appId, result?.fileModificationTime);
+			return (result?.jumpListPath, result?.entryPath, result?.fileModificationTime);
 		}
 
 		private void TryRefresh(AutomaticDestinationWithTimestamp automaticDestinationWithTimestamp = null)
@@ -239,26 +239,26 @@ namespace Plugins.CustomTitle
 		/// <summary>
 		/// Is the file name the same as the specified name, optionally followed by a single extension.
 		/// </summary>
-		/// <param name="testString">The file name to test.</param>
-		/// <param name="contains">The name to compare with.</param>
+		/// <param name="fileName">The file name to test.</param>
+		/// <param name="wantedName">The name to compare with.</param>
 		/// <returns>Whether both denote the same file.</returns>
-		internal static bool IsSameFilePath(string testString, string contains)
+		internal static bool IsSameFileName(string fileName, string wantedName)
 		{
-			if (string.IsNullOrEmpty(testString))
+			if (string.IsNullOrEmpty(fileName))
 			{
 				return false;
 			}
 
 			// The entry must begin with the wanted name, for example "report" matches
 			// "Report.docx" but not "MyReport.docx".
-			if (!testString.StartsWith(contains, StringComparison.OrdinalIgnoreCase))
+			if (!fileName.StartsWith(wantedName, StringComparison.OrdinalIgnoreCase))
 			{
 				return false;
 			}
 
 			// Whatever follows the wanted name decides the match; an exact name leaves an empty
 			// remainder.
-			string remainder = testString.Substring(contains.Length);
+			string remainder = fileName.Substring(wantedName.Length);
 
 			// A remainder that starts with the separator and holds that character only once counts
 			// as a single extension, so "report.docx" matches but "report.old.docx" does not.
