@@ -34,10 +34,10 @@ namespace CyveTor.Client.Plugins.WindowsMediaPlayer
         }
 
         /// <summary>
-        /// Despite the name, this returns true only for versions below 12. A path that ends
-        /// otherwise or has no readable version yields false, so no document is reported.
+        /// A path that ends otherwise or has no readable version yields false, so no document is
+        /// reported.
         /// </summary>
-        static bool IsFileVersion12(ApplicationInfo application)
+        static bool IsFileVersionBelow12(ApplicationInfo application)
         {
             bool isWmp = application.ExecutablePath.EndsWith(Resources.ApplicationNameWindowsMediaPlayer,
                                                             StringComparison.CurrentCultureIgnoreCase);
@@ -60,7 +60,7 @@ namespace CyveTor.Client.Plugins.WindowsMediaPlayer
         public DocumentInfo? GetDocument(ApplicationInfo application)
         {
 
-            if (!IsFileVersion12(application))
+            if (!IsFileVersionBelow12(application))
                 return null;
 
             return GetDocumentFromProcess(application.WindowHandle);
@@ -105,7 +105,7 @@ namespace CyveTor.Client.Plugins.WindowsMediaPlayer
                                                              }, logger);
         }
 
-        static bool IsFileVersion12(ApplicationInfo application)
+        static bool IsFileVersion12OrAbove(ApplicationInfo application)
         {
             bool isWmp = application.ExecutablePath.EndsWith(Resources.ApplicationNameWindowsMediaPlayer,
                                                             StringComparison.CurrentCultureIgnoreCase);
@@ -128,7 +128,7 @@ namespace CyveTor.Client.Plugins.WindowsMediaPlayer
         public DocumentInfo? GetDocument(ApplicationInfo application)
         {
 
-            if (!IsFileVersion12(application))
+            if (!IsFileVersion12OrAbove(application))
                 return null;
 
             return GetDocumentFromProcess(application.WindowHandle);
