@@ -15,7 +15,7 @@ namespace Office365
     public sealed class CalendarServer : IDisposable
     {
         private const string CalendarViewPath = "/api/v2.0/me/calendarview";
-        private const string ResultKey = "PLACEHOLDER_RESULT_KEY";
+        private const string ResultKey = "value";
 
         private readonly HttpListener listener = new HttpListener();
         private readonly JsonArray events;

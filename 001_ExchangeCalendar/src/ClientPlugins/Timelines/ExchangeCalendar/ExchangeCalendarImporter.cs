@@ -171,7 +171,7 @@ public static partial class ExchangeCalendarImporter
             }
 
             var activity = getActivity();
-            activity.SetSourceID(@calendarItem.id);
+            activity.SetSourceID(calendarItem.id);
             // Location is dereferenced directly here, so a null Location object throws instead of
             // being treated as empty.
             var location = string.IsNullOrEmpty(calendarItem.location.displayName)
@@ -193,13 +193,13 @@ public static partial class ExchangeCalendarImporter
             {
                 // Same clamping to the requested range as the other path, using the converted
                 // local time.
-                activity.StartTime = @calendarItem.start.dateTime.ToLocalTime();
-                if (@calendarItem.start.dateTime.ToLocalTime() < from)
+                activity.StartTime = calendarItem.start.dateTime.ToLocalTime();
+                if (calendarItem.start.dateTime.ToLocalTime() < from)
                 {
                     activity.StartTime = from;
                 }
-                activity.EndTime = @calendarItem.end.dateTime.ToLocalTime();
-                if (@calendarItem.end.dateTime.ToLocalTime() > to)
+                activity.EndTime = calendarItem.end.dateTime.ToLocalTime();
+                if (calendarItem.end.dateTime.ToLocalTime() > to)
                 {
                     activity.EndTime = to;
                 }

@@ -44,7 +44,7 @@ public class ExchangeCalendarLoaderPlugin
         var timelineType = new TimelineType(pluginContext, ExchangeCalendarLoaderPluginConstants.TimelineTypeName, () => translator.Translate(NameTranslationKey));
         timelineTypeRegistry.RegisterTimelineType(timelineType);
         // A timeline without a group falls back to a fixed default display name.
-        timelineTypeRegistry.RegisterTimelineFactory(ExchangeCalendarLoaderPluginConstants.TimelineTypeName, () => new ExchangeCalendarTimeline(timelineType, ExchangeCalendarLoaderPluginConstants.TimelineTypeName, ExchangeCalendarLoaderPluginConstants.TimelineTypeName, (a) => a.Group?.DisplayName ?? $"Exchange Calendar"));
+        timelineTypeRegistry.RegisterTimelineFactory(ExchangeCalendarLoaderPluginConstants.TimelineTypeName, () => new ExchangeCalendarTimeline(timelineType, ExchangeCalendarLoaderPluginConstants.TimelineTypeName, ExchangeCalendarLoaderPluginConstants.TimelineTypeName, (a) => a.Group?.DisplayName ?? "Exchange Calendar"));
 
         timelineTypeRegistry.RegisterTimelineEntityFactory<SingleGroupActivity>(ExchangeCalendarLoaderPluginConstants.TimelineTypeName, () => new SingleGroupActivity());
         // The fetcher and the day view loader are built once here and shared for all uses of this

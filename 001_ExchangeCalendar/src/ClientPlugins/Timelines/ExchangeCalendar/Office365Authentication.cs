@@ -29,9 +29,7 @@ namespace ClientPlugins.Timelines.ExchangeCalendar
 
             string[] scopes = { "Calendars.Read" };
 
-            var firstAccessToken = publicClientApplication.AcquireTokenInteractive(scopes);
-
-            var result = await firstAccessToken.ExecuteAsync();
+            var result = await publicClientApplication.AcquireTokenInteractive(scopes).ExecuteAsync();
 
             AuthDataHelper.SaveAuthData(globalCredentials, result, data, Office365Credentials.LogSenderComponentName);
         }
@@ -50,7 +48,7 @@ namespace ClientPlugins.Timelines.ExchangeCalendar
                 }
                 else
                 {
-                    var firstAccessToken = PublicClientApplicationBuilder.Create(AuthenticationConstants.ClientId)
+                    var publicClientApplication = PublicClientApplicationBuilder.Create(AuthenticationConstants.ClientId)
                     .WithRedirectUri("https://login.microsoftonline.com/common/oauth2/nativeclient")
                     .Build();
 
@@ -58,18 +56,16 @@ namespace ClientPlugins.Timelines.ExchangeCalendar
 
                     // Without this the new client starts with an empty cache, GetAccountsAsync
                     // finds no account, and the silent call below fails.
-                    firstAccessToken.UserTokenCache.SetBeforeAccess(OnBeforeAccessTokenCache);
-                    var allAccounts = await firstAccessToken.GetAccountsAsync().ConfigureAwait(false);
+                    publicClientApplication.UserTokenCache.SetBeforeAccess(OnBeforeAccessTokenCache);
+                    var allAccounts = await publicClientApplication.GetAccountsAsync().ConfigureAwait(false);
 
                     // Registered only after the accounts are read, so the stored bytes are
                     // replaced only by a cache that came from this silent acquisition.
-                    firstAccessToken.UserTokenCache.SetAfterAccess(OnAfterAccessTokenCache);
+                    publicClientApplication.UserTokenCache.SetAfterAccess(OnAfterAccessTokenCache);
 
                     // With several cached accounts only the first is used; with none, the null
                     // account makes the silent call fail and the catch below takes over.
-                    var accessToken = firstAccessToken.AcquireTokenSilent(scopes, allAccounts.FirstOrDefault());
-
-                    var token = await accessToken.ExecuteAsync();
+                    var token = await publicClientApplication.AcquireTokenSilent(scopes, allAccounts.FirstOrDefault()).ExecuteAsync();
 
                     AuthDataHelper.SaveAuthData(globalCredentials, token, data, Office365Credentials.LogSenderComponentName);
                 }

@@ -51,28 +51,28 @@ namespace ClientPlugins.Timelines.ExchangeCalendar
             await EnsureAuthenticated(timeline).ConfigureAwait(false);
 
             var authorization = new AuthenticationHeaderValue("Bearer", this.globCredentials.AccessToken);
-            string responseBuilder;
-            using (var c = new HttpClient())
+            string responseContent;
+            using (var client = new HttpClient())
             {
-                c.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("placeholder/media-type"));
-                c.DefaultRequestHeaders.Add("X-Placeholder-Header", "placeholder-value");
-                c.DefaultRequestHeaders.Authorization = authorization;
+                client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+                client.DefaultRequestHeaders.Add("X-Placeholder-Header", "placeholder-value");
+                client.DefaultRequestHeaders.Authorization = authorization;
                 // The dates are inserted with DateTime's default ToString, so the query text
                 // depends on the current culture and is not URL-encoded here.
-                var response = await c.GetAsync($"{ServiceAddress}/me/calendarview?startDateTime={from}&endDateTime={to}").ConfigureAwait(false);
-                responseBuilder = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+                var response = await client.GetAsync($"{ServiceAddress}/me/calendarview?startDateTime={from}&endDateTime={to}").ConfigureAwait(false);
+                responseContent = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
                 // The body is read before the status check so the error message can include the
                 // service's response.
                 if (!response.IsSuccessStatusCode)
                 {
-                    throw new Exception($"Error: {response.StatusCode} {responseBuilder}");
+                    throw new Exception($"Error: {response.StatusCode} {responseContent}");
                 }
             }
 
             // The item array is read from one property of the response object; a missing property
             // throws here.
             var calendarItems = JsonConvert.DeserializeObject<Office365CalendarItem[]>(
-                JObject.Parse(responseBuilder)["PLACEHOLDER_RESULT_KEY"].ToString(),
+                JObject.Parse(responseContent)["value"].ToString(),
                 new JsonSerializerSettings());
             return calendarItems;
         }

@@ -130,9 +130,7 @@ namespace ClientPlugins.Timelines.ExchangeCalendar.Wizard
 			UpdateInterval = StringResources.GetString(11821);
 			HtmlHelpTopic = WebTopics.HelpAddExchangeTimeline;
 			IsAuthSuccess = false;
-			DelegateCommand item = new DelegateCommand(TestConnection);
-			item.IsEnabled = true;
-			TestConnectionCommand = item;
+			TestConnectionCommand = new DelegateCommand(TestConnection) { IsEnabled = true };
 		}
 
 		public override void OnViewLoaded(bool isReloaded)
@@ -190,8 +188,7 @@ namespace ClientPlugins.Timelines.ExchangeCalendar.Wizard
 
 		private bool ValidatePage()
 		{
-			int interval;
-			if (string.IsNullOrEmpty(UpdateInterval) || !int.TryParse(UpdateInterval, out interval))
+			if (string.IsNullOrEmpty(UpdateInterval) || !int.TryParse(UpdateInterval, out _))
 				UpdateInterval = StringResources.GetString(12153);
 
 			if (IsAuthSuccess)
