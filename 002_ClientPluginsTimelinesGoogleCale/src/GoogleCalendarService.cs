@@ -73,7 +73,7 @@ namespace ClientPlugins.Timelines.GoogleCalendar
 		/// </summary>
 		public string Id { get; set; }
 		/// <summary>
-		/// Title of the grouop, used when printing results;
+		/// Title of the group, used when printing results;
 		/// </summary>
 		public string Title { get; set; }
 		/// <summary>

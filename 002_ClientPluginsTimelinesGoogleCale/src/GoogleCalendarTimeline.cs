@@ -36,8 +36,6 @@ public class GoogleCalendarTimeline : Timeline
     /// </summary>
     public static string[] GetCalendarIds(GoogleCalendarTimeline timeline) => timeline.GetPropertyValueOrDefault<string[]>("GoogleCalendar.CalendarIds");
 
-    public static string[] GetSelectedCalendarIds(GoogleCalendarTimeline timeline) => GetCalendarIds(timeline);
-
     public static string GetTimelineKey(GoogleCalendarTimeline timeline) => timeline.CredentialKey;
 
     /// <param name="timelineType">The timeline type.</param>

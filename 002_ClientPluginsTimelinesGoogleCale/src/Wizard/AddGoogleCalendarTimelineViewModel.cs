@@ -20,7 +20,7 @@ namespace ClientPlugins.Timelines.GoogleCalendar.Wizard
         /// timeline's CredentialKey, so the stored credential can be found again for that timeline
         /// later.
         /// </summary>
-        readonly string Guid = System.Guid.NewGuid().ToString();
+        readonly string _credentialKey = Guid.NewGuid().ToString();
 
         private readonly ITimelineFactory _timelineFactory;
         private readonly GoogleCalendarService _service;
@@ -185,7 +185,7 @@ namespace ClientPlugins.Timelines.GoogleCalendar.Wizard
 
         async Task<bool> RetrieveCredential(CancellationToken token)
         {
-           this._credentials = await this._service.RefreshSignIn(this.Guid, token);
+           this._credentials = await this._service.RefreshSignIn(this._credentialKey, token);
            return this._credentials != null;
         }
 
@@ -212,7 +212,7 @@ namespace ClientPlugins.Timelines.GoogleCalendar.Wizard
                 timeline = (GoogleCalendarTimeline)_timelineFactory.CreateTimeline(GoogleCalendarLoaderPlugin.TimelineTypeName, StringResources.GetString(18303));
                 timeline.Username = "";
                 timeline.TypeName = GoogleCalendarLoaderPlugin.TimelineTypeName;
-                timeline.CredentialKey = this.Guid;
+                timeline.CredentialKey = this._credentialKey;
             }
             else
             {
@@ -268,10 +268,10 @@ namespace ClientPlugins.Timelines.GoogleCalendar.Wizard
         protected override void OnCancel()
         {
             // Copied to a local because OnAuthorize may null the field while this runs.
-            var cks = this._cts;
-            if (cks != null)
+            var cts = this._cts;
+            if (cts != null)
             {
-                cks.Cancel();
+                cts.Cancel();
                 SendCancelMessage(MessageButtons.Cancel);
             }
         }
@@ -282,22 +282,22 @@ namespace ClientPlugins.Timelines.GoogleCalendar.Wizard
         /// </summary>
         async Task LoadCalendarList()
         {
-            GoogleCalendarTimeline timeline = ((GoogleCalendarTimeline)State.Timeline);
+            GoogleCalendarTimeline timeline = (GoogleCalendarTimeline)State.Timeline;
 
             if (timeline == null)
             {
-                CalendarList = await this._service.GetCalendars(this.Guid);
+                CalendarList = await this._service.GetCalendars(this._credentialKey);
             }
             else
             {
                 CalendarList = await this._service.GetCalendars(timeline.CredentialKey);
 
                 // A null selection leaves every calendar unchecked.
-                if (GoogleCalendarTimeline.GetSelectedCalendarIds(timeline) != null)
+                if (GoogleCalendarTimeline.GetCalendarIds(timeline) != null)
                 {
                     CalendarList.Each(t =>
                     {
-                        if (GoogleCalendarTimeline.GetSelectedCalendarIds(timeline).Contains(t.Id))
+                        if (GoogleCalendarTimeline.GetCalendarIds(timeline).Contains(t.Id))
                             t.Checked = true;
                     });
                 }
