@@ -36,21 +36,21 @@ namespace ClientPlugins.Timelines.OutlookCalendar
             Action<Dictionary<Timeline, DayViewLoadResult>, Exception> onLoadComplete)
         {
             // Only the keys are used; the timestamp values are ignored.
-            System.Threading.Tasks.Task.Run(() =>
+            Task.Run(() =>
             {
                 try
                 {
-                    foreach (var timelineTaggableMachine in timelinesWithTimestamps.Keys)
+                    foreach (var key in timelinesWithTimestamps.Keys)
                     {
                         try
                         {
                             // A timeline of any other type throws here and is reported as a
                             // failure for that timeline alone.
-                            var timeline = (OutlookCalendarTimeline)timelineTaggableMachine;
+                            var timeline = (OutlookCalendarTimeline)key;
                             
                             // A successful result carries the appointments, no folders, a null
                             // third argument and a null exception.
-                            onLoadComplete(new[] { timelineTaggableMachine }.ToDictionary(x => x,
+                            onLoadComplete(new[] { key }.ToDictionary(x => x,
                                                 x =>
                                                 new DayViewLoadResult(
                                                     OutlookCalendarImporter.GetEvents(timeline.OutlookCalendars, timeline.UseCategories,
@@ -65,7 +65,7 @@ namespace ClientPlugins.Timelines.OutlookCalendar
                             // A failure for one timeline is reported with a null result and its
                             // exception, and the loop moves on to the next timeline.
                             Log.Error(ex);
-                            onLoadComplete(new[] { timelineTaggableMachine }.ToDictionary(x => x, x => (DayViewLoadResult)null), ex);
+                            onLoadComplete(new[] { key }.ToDictionary(x => x, x => (DayViewLoadResult)null), ex);
                         }
                     }
                 }

@@ -81,7 +81,7 @@ public static class OutlookCalendarImporter
 
             // The store filter is coarse and includes boundary touches. The loop below trims again
             // with strict comparisons and drops items whose end is not after their start.
-            string calendarItems = $"[MessageClass]='IPM.Appointment' AND ([Start] <= '{to.ToString(ResourceStrings.GetString(8820))}' AND [End] >= '{from.ToString(ResourceStrings.GetString(8820))}')";
+            string restriction = $"[MessageClass]='IPM.Appointment' AND ([Start] <= '{to.ToString(ResourceStrings.GetString(8820))}' AND [End] >= '{from.ToString(ResourceStrings.GetString(8820))}')";
             foreach(OutlookCalendar outlookCalendar in outlookCalendars)
             {
                 dynamic calendarFolder = outlookCalendar.CalendarId is null ? oNamespace.GetDefaultFolder(olFolderCalendar) : session.GetFolderFromID(outlookCalendar.CalendarId);
@@ -98,7 +98,7 @@ public static class OutlookCalendarImporter
                 // single occurrences in the restricted result.
                 calendarItemCollection.Sort("[Start]", false);
                 calendarItemCollection.IncludeRecurrences = true;
-                dynamic restrictedItems = Invoke(calendarItemCollection, ResourceStrings.GetString(9131), BindingFlags.InvokeMethod, calendarItems);
+                dynamic restrictedItems = Invoke(calendarItemCollection, ResourceStrings.GetString(9131), BindingFlags.InvokeMethod, restriction);
                 // Subject groups are rebuilt for each calendar, so the same subject in two
                 // calendars gives two separate group objects.
                 Dictionary<string, Group> extraGroups = new Dictionary<string, Group>();
@@ -127,20 +127,19 @@ public static class OutlookCalendarImporter
                         }
                         else
                         {
-                            string eventName = eventSubject;
                             // The key is the subject's hash string, so equal subjects share a
                             // group within this calendar.
-                            if(!extraGroups.ContainsKey(eventName.GetHashString()))
+                            if(!extraGroups.ContainsKey(eventSubject.GetHashString()))
                             {
                                 Group extraGroup = getNewGroup();
-                                extraGroup.DisplayName = eventName;
+                                extraGroup.DisplayName = eventSubject;
                                 extraGroup.SetSourceID(extraGroup.DisplayName);
-                                extraGroup.Color = Tools.GetColorFromString(eventName);
-                                extraGroup.DisplayKey = eventName;
+                                extraGroup.Color = Tools.GetColorFromString(eventSubject);
+                                extraGroup.DisplayKey = eventSubject;
 
-                                extraGroups.Add(eventName.GetHashString(), extraGroup);
+                                extraGroups.Add(eventSubject.GetHashString(), extraGroup);
                             }
-                            activity.Group = extraGroups[eventName.GetHashString()];
+                            activity.Group = extraGroups[eventSubject.GetHashString()];
                         }
                         activity.Notes = string.IsNullOrEmpty(location) && string.IsNullOrEmpty(body) ? "" : (string.IsNullOrEmpty(location) ? body : (string.IsNullOrEmpty(body) ? $"Location: {location}" : $"Location: {location}{Environment.NewLine}{body}"));
 

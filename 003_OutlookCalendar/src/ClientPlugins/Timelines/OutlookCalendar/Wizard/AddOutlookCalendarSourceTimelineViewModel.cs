@@ -253,8 +253,7 @@ namespace ClientPlugins.Timelines.OutlookCalendar.Wizard
 
         private bool ValidateAndSave()
         {
-            int minutes;
-            if (string.IsNullOrEmpty(UpdateInterval) || !int.TryParse(UpdateInterval, out minutes))
+            if (string.IsNullOrEmpty(UpdateInterval) || !int.TryParse(UpdateInterval, out _))
             {
                 UpdateInterval = PluginResources.DefaultValue_UpdateInterval;
             }
