@@ -43,8 +43,8 @@ namespace Plugins.AutoDeskInventor
 
                 DocumentInfo documentInfo = new DocumentInfo();
                 // For example, C:\Parts\bracket.ipt is the path, and bracket.ipt the name.
-                documentInfo.DocumentPath = (string)fullFileName;
-                documentInfo.DocumentName = (string)Path.GetFileName(fullFileName);
+                documentInfo.DocumentPath = fullFileName;
+                documentInfo.DocumentName = Path.GetFileName(fullFileName);
                 return documentInfo;
             }
             finally

@@ -45,8 +45,8 @@ public class AutoCADRetriever : DocumentRetreiverBase
             }
 
             DocumentInfo documentInfo = new DocumentInfo();
-            documentInfo.DocumentPath = (string)fullName;
-            documentInfo.DocumentName = (string)Path.GetFileName(fullName);
+            documentInfo.DocumentPath = fullName;
+            documentInfo.DocumentName = Path.GetFileName(fullName);
             return documentInfo;
         }
         finally
