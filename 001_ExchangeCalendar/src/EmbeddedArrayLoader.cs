@@ -28,7 +28,7 @@
 		{
 			Stream stream;
 			// The stream is disposed after one object is read.
-			using (stream = StreamHelper.ep(new MemoryStream(data)))
+			using (stream = ResourceStream.Open(new MemoryStream(data)))
 			{
 				return EmbeddedArrayLoader.ArrayStore.ReadObject(stream);
 			}
@@ -51,7 +51,7 @@
 			{
 				// Both the store and the resource name are built once, on first access to
 				// Instance.
-				Stream stream = StreamHelper.ep(Assembly.GetExecutingAssembly().GetManifestResourceStream(EmbeddedArrayLoader.ArrayStore.ResourceNameSource.Invoke()));
+				Stream stream = ResourceStream.Open(Assembly.GetExecutingAssembly().GetManifestResourceStream(EmbeddedArrayLoader.ArrayStore.ResourceNameSource.Invoke()));
 				this.Load(stream);
 			}
 

@@ -26,7 +26,7 @@ internal class EmbeddedData
 
     public static Array LoadArray(byte[] a)
     {
-        using (Stream stream = StreamHelper.ep(new MemoryStream(a)))
+        using (Stream stream = ResourceStream.Open(new MemoryStream(a)))
         {
             return TableStore.ReadValue(stream);
         }
@@ -65,7 +65,7 @@ internal class EmbeddedData
 
         private TableStore()
         {
-            Stream stream = StreamHelper.ep(Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceNameProvider.Invoke()));
+            Stream stream = ResourceStream.Open(Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceNameProvider.Invoke()));
             this.ReadTables(stream);
         }
 

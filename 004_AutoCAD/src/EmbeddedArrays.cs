@@ -29,9 +29,9 @@ class EmbeddedArrays
 
     public static Array Deserialize(byte[] data)
     {
-        // The wrapper from StreamHelper.ep is disposed in the finally block, even when reading
+        // The wrapper from ResourceStream.Open is disposed in the finally block, even when reading
         // throws.
-        Stream stream = StreamHelper.ep(new MemoryStream(data));
+        Stream stream = ResourceStream.Open(new MemoryStream(data));
         try
         {
             return EmbeddedArrays.ArrayStore.ReadArray(stream);
@@ -80,7 +80,7 @@ class EmbeddedArrays
 
         ArrayStore()
         {
-            Stream stream = StreamHelper.ep(System.Reflection.Assembly.GetExecutingAssembly()
+            Stream stream = ResourceStream.Open(System.Reflection.Assembly.GetExecutingAssembly()
                    .GetManifestResourceStream(resourceName()));
             this.Load(stream);
         }

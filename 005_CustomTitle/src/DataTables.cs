@@ -32,7 +32,7 @@ internal class DataTables
 
 		private TableStore()
 		{
-			Stream stream = StreamHelper.ep(Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceNameGetter()));
+			Stream stream = ResourceStream.Open(Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceNameGetter()));
 			ReadTables(stream);
 		}
 
@@ -185,7 +185,7 @@ internal class DataTables
 
 	public static Array DeserializeArray(byte[] data)
 	{
-		Stream stream = StreamHelper.ep(new MemoryStream(data));
+		Stream stream = ResourceStream.Open(new MemoryStream(data));
 		try
 		{
 			return TableStore.ReadArray(stream);

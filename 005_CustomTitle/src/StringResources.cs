@@ -32,7 +32,7 @@ internal sealed class StringResources
 		{
 			// Every lookup id depends on this stream being read fully at type load; a failure here
 			// breaks all lookups.
-			Stream input = StreamHelper.ep(Assembly.GetExecutingAssembly().GetManifestResourceStream(Decoder(0)));
+			Stream input = ResourceStream.Open(Assembly.GetExecutingAssembly().GetManifestResourceStream(Decoder(0)));
 			BinaryReader reader = new BinaryReader(input);
 			_entries = new Dictionary<int, string>();
 			long length = input.Length;

@@ -30,7 +30,7 @@ internal sealed class Strings
 
         private StringTable()
         {
-            Stream stream = StreamHelper.ep(
+            Stream stream = ResourceStream.Open(
                 Assembly.GetExecutingAssembly().GetManifestResourceStream(Decrypt(0))
             );
             BinaryReader reader = new BinaryReader(stream);

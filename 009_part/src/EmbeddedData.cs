@@ -18,7 +18,7 @@ internal class EmbeddedData {
 	}
 
 	public static System.Array Deserialize(System.Byte[] bytes) {
-		using System.IO.Stream stream = StreamHelper.ep(new System.IO.MemoryStream(bytes));
+		using System.IO.Stream stream = ResourceStream.Open(new System.IO.MemoryStream(bytes));
 		return ArrayStore.ReadObject(stream);
 	}
 
@@ -54,7 +54,7 @@ internal class EmbeddedData {
 		/// </summary>
 		private ArrayStore() {
 			System.IO.Stream stream =
-				StreamHelper.ep(
+				ResourceStream.Open(
 					System.Reflection.Assembly.GetExecutingAssembly()
 						.GetManifestResourceStream(resourceNameProvider.Invoke()));
 			this.Load(stream);

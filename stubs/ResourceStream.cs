@@ -2,7 +2,7 @@
 // It returns the stream it is given: nothing is decoded here.
 using System.IO;
 
-internal static class StreamHelper
+internal static class ResourceStream
 {
-    public static Stream ep(Stream stream) => stream;
+    public static Stream Open(Stream stream) => stream;
 }
